@@ -20,7 +20,7 @@ namespace GetCode
             // Encrypted in place, so the registry receives the transformed string.
             HardwareInformation.CryptSC(ref strSecureCode);
 
-            RegInformation.SetValueUsingFullPath(@"SOFTWARE\BraviZa\MonitorSSTV", args[1], strSecureCode);
+            DRAREREX.Misc.DRAREREXRegInfo.SetValueUsingFullPath(@"SOFTWARE\BraviZa\MonitorSSTV", args[1], strSecureCode);
         }
         else System.Console.WriteLine(string.Format("SecureCode[{0}]: {1}", System.Environment.MachineName, HardwareInformation.calculateMd5Hash(strCode + "583987B8B68DCF0" + System.Environment.MachineName).Substring(0, 5)));
     }
