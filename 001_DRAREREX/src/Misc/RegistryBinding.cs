@@ -9,8 +9,9 @@ namespace DRAREREX.Misc
 {
     /// <summary>
     /// Связывает свойства объекта (INotifyPropertyChanged) со значениями реестра: каждое изменение связанного
-    /// свойства сразу пишется в его значение реестра; Load читает все значения (нет значения - берётся значение
-    /// по умолчанию), Save пишет все. Значения хранятся строками.
+    /// свойства сразу пишется в его значение реестра. При связывании свойство получает значение по умолчанию
+    /// (в реестр оно не пишется), Load читает все значения (нет значения - значение по умолчанию), Save пишет все.
+    /// Значения хранятся строками.
     /// </summary>
     public class RegistryBinding
     {
@@ -38,27 +39,14 @@ namespace DRAREREX.Misc
         public void BindUsingFullPath<T>(Expression<Func<T>> property, string keyPath, string valueName, string defaultValue)
         {
             var info = (PropertyInfo)((MemberExpression)property.Body).Member;
-            _bindings[info.Name] = new Binding { Property = info, KeyPath = keyPath, ValueName = valueName, DefaultValue = defaultValue };
+            var b = _bindings[info.Name] = new Binding { Property = info, KeyPath = keyPath, ValueName = valueName, DefaultValue = defaultValue };
+            assign(b, defaultValue);
         }
 
         public void Load()
         {
-            // Присваивания при чтении не пишутся обратно в реестр.
-            _loading = true;
-            try
-            {
-                foreach (var b in _bindings.Values)
-                {
-                    string value = DRAREREXRegInfo.GetValueUsingFullPath(b.KeyPath, b.ValueName, b.DefaultValue, false);
-                    b.Property.SetValue(_source, b.Property.PropertyType == typeof(string) ? value
-                        : string.IsNullOrEmpty(value) ? Activator.CreateInstance(b.Property.PropertyType)
-                        : Convert.ChangeType(value, b.Property.PropertyType, CultureInfo.InvariantCulture), null);
-                }
-            }
-            finally
-            {
-                _loading = false;
-            }
+            foreach (var b in _bindings.Values)
+                assign(b, DRAREREXRegInfo.GetValueUsingFullPath(b.KeyPath, b.ValueName, b.DefaultValue, false));
         }
 
         public void Save()
@@ -72,6 +60,22 @@ namespace DRAREREX.Misc
             Binding b;
             if (!_loading && e.PropertyName != null && _bindings.TryGetValue(e.PropertyName, out b))
                 write(b);
+        }
+
+        private void assign(Binding b, string value)
+        {
+            // Присваивания при связывании и чтении не пишутся обратно в реестр.
+            _loading = true;
+            try
+            {
+                b.Property.SetValue(_source, b.Property.PropertyType == typeof(string) ? value
+                    : string.IsNullOrEmpty(value) ? Activator.CreateInstance(b.Property.PropertyType)
+                    : Convert.ChangeType(value, b.Property.PropertyType, CultureInfo.InvariantCulture), null);
+            }
+            finally
+            {
+                _loading = false;
+            }
         }
 
         private void write(Binding b)
