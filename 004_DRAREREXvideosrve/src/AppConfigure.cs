@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using DRAREREX.videosrv_e.Controls;
+using DRAREREX.VideosrvLibrary;
 
 namespace DRAREREX.videosrv_e
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DRAREREX.videosrv_e.ServiceClasses;
 using System.Drawing;
 
 using EntityModelCodeGenerator;

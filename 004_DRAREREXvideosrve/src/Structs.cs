@@ -1,5 +1,4 @@
 using System;
-using DRAREREX.Coords;
 
 namespace DRAREREX.videosrv_e
 {
@@ -53,6 +52,14 @@ namespace DRAREREX.videosrv_e
         Breaked = 7,
         Pausing = 8,
         Requesting = 9,
+        Created = Requesting,
+        Unknown = FatalError,
+        Stopping = Pausing,
+        Waiting = Queued,
+        FinancialWait = 10,
+        Downloading = Loading,
+        Completed = Done,
+        NotCompleted = Breaked,
     }
 
     public enum TaskType

@@ -226,7 +226,7 @@ namespace DRAREREX.videosrv_e
       return _res;
     }
 
-    public static String HexDump(byte[] bytes, int bytesPerLine = 16)
+    public static String HexDump(this byte[] bytes, int bytesPerLine = 16)
     {
       if (bytes == null)
       {

@@ -7,7 +7,7 @@ using EntityModelCodeGenerator;
 using DRAREREX.videosrv_e.Controls;
 using DRAREREX.videosrv_e.Properties;
 using log4net;
-using VideosrvLibrary;
+using DRAREREX.VideosrvLibrary;
 using System.Linq;
 
 namespace DRAREREX.videosrv_e

@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Resources;
-using DRAREREX.Coords;
+using DRAREREX.VideosrvLibrary;
 using System.Globalization;
 
 
