@@ -39,11 +39,14 @@ namespace SqlServerStandIn
             AppDomain.CurrentDomain.ResourceResolve += (sender, e) => self.GetManifestResourceInfo(e.Name) != null ? self : null;
             // The built-in row of System.Data.SqlClient wins over any app.config row: it is rewritten
             // once Entity Framework loads (the configuration cannot be read this early).
-            AppDomain.CurrentDomain.AssemblyLoad += (sender, e) =>
-            {
-                if (e.LoadedAssembly.GetName().Name == "System.Data.Entity")
-                    UseForSqlClient();
-            };
+            if (AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "System.Data.Entity"))
+                UseForSqlClient();
+            else
+                AppDomain.CurrentDomain.AssemblyLoad += (sender, e) =>
+                {
+                    if (e.LoadedAssembly.GetName().Name == "System.Data.Entity")
+                        UseForSqlClient();
+                };
         }
 
         static void UseForSqlClient()

@@ -1,6 +1,7 @@
 // Stand-in for Microsoft SQL Server, compiled into a program off Windows only (SqlServer.props).
-// The "server" is a folder of SQLite files, one per database: $MSSQL_STANDIN_DIR, or else
-// ~/.sqlserver-standin/<Data Source of the connection string>. The connection's Initial Catalog
+// The "server" is a folder of SQLite files, one per database: $MSSQL_STANDIN_DIR, or else the
+// connection string's Data Source: a folder if it is an absolute path, otherwise
+// ~/.sqlserver-standin/<Data Source, lower-case, with _ for characters other than letters, digits, . and ->. The connection's Initial Catalog
 // (or USE) picks the current database; "master" is an empty in-memory database. The T-SQL that the
 // programs send is run for real: the statements about databases here, everything else on SQLite
 // after the rewrites below. The OLE DB classes (OleDb.cs) and the Entity Framework provider
@@ -27,10 +28,10 @@ namespace SqlServerStandIn
         /// <summary>Folder that holds the databases of the server a connection string names.</summary>
         public static string Folder(DbConnectionStringBuilder b)
         {
-            string dir = Environment.GetEnvironmentVariable("MSSQL_STANDIN_DIR");
+            string dir = Environment.GetEnvironmentVariable("MSSQL_STANDIN_DIR"), source = Value(b, "Data Source", "Server") ?? "local";
             if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".sqlserver-standin",
-                    Regex.Replace((Value(b, "Data Source", "Server") ?? "local").ToLowerInvariant(), @"[^\w.-]", "_"));
+                dir = Path.IsPathRooted(source) ? source : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
+                    ".sqlserver-standin", Regex.Replace(source.ToLowerInvariant(), @"[^\w.-]", "_"));
             Directory.CreateDirectory(dir);
             return dir;
         }
@@ -68,7 +69,7 @@ namespace SqlServerStandIn
             (R(@"\bCOLLATE\s+\w+_CS_\w*"), "COLLATE BINARY"),
             (R(@"\bCOLLATE\s+(?!NOCASE\b|BINARY\b|RTRIM\b)\w+"), "COLLATE NOCASE"),
         };
-        static readonly Regex TextType = R(@"(\[?\bn?(?:var)?char\]?(?:\s*\(\s*\d+\s*\))?|\[?\bn?text\]?)(?!\s*COLLATE)(?=[\s,)])");
+        static readonly Regex TextType = R(@"(?<=[\w\]""]\s+)(\[?\bn?(?:var)?char\]?(?:\s*\(\s*\d+\s*\))?|\[?\bn?text\]?)(?!\s*COLLATE)(?=[\s,)])");
         static readonly Regex Top = R(@"\bTOP\s*(?:\(\s*([^)]+?)\s*\)|(\d+))\s*");
 
         /// <summary>T-SQL rewritten for SQLite.</summary>
