@@ -38,15 +38,20 @@ namespace SqlServerStandIn
             var self = typeof(SqlClientStandIn).Assembly;
             AppDomain.CurrentDomain.ResourceResolve += (sender, e) => self.GetManifestResourceInfo(e.Name) != null ? self : null;
             // The built-in row of System.Data.SqlClient wins over any app.config row: it is rewritten
-            // once Entity Framework loads (the configuration cannot be read this early).
-            if (AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "System.Data.Entity"))
-                UseForSqlClient();
-            else
-                AppDomain.CurrentDomain.AssemblyLoad += (sender, e) =>
-                {
-                    if (e.LoadedAssembly.GetName().Name == "System.Data.Entity")
-                        UseForSqlClient();
-                };
+            // once Entity Framework is loaded and the configuration can be read (not yet here in an exe).
+            UseForSqlClientOnceReady(null);
+            AppDomain.CurrentDomain.AssemblyLoad += (sender, e) => UseForSqlClientOnceReady(e.LoadedAssembly);
+        }
+
+        static bool registered;
+
+        static void UseForSqlClientOnceReady(Assembly loaded)
+        {
+            if (registered || string.IsNullOrEmpty(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile) || loaded?.GetName().Name == "System.Data"
+                || !AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "System.Data.Entity"))
+                return;
+            registered = true;
+            UseForSqlClient();
         }
 
         static void UseForSqlClient()
