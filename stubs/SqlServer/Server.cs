@@ -1,11 +1,12 @@
 // Stand-in for Microsoft SQL Server, compiled into a program off Windows only (SqlServer.props).
-// The "server" is a folder of SQLite files, one per database: $MSSQL_STANDIN_DIR, or else the
-// connection string's Data Source: a folder if it is an absolute path, otherwise
-// ~/.sqlserver-standin/<Data Source, lower-case, with _ for characters other than letters, digits, . and ->. The connection's Initial Catalog
-// (or USE) picks the current database; "master" is an empty in-memory database. The T-SQL that the
-// programs send is run for real: the statements about databases here, everything else on SQLite
-// after the rewrites below. The OLE DB classes (OleDb.cs) and the Entity Framework provider
-// (EntityFramework.cs) both run their commands through Session.
+// The "server" is a folder of SQLite files <database, lower-case>.mdf: $MSSQL_STANDIN_DIR, or else
+// the connection string's Data Source when it is an absolute path, or else
+// ~/.sqlserver-standin/<Data Source, lower-case, other characters than letters, digits, . and - as _>.
+// The connection's Initial Catalog (or USE) picks the current database; "master" is an empty
+// in-memory database. The T-SQL that the programs send is run for real: the statements about
+// databases here, everything else on SQLite after the rewrites below. The OLE DB classes
+// (OleDb.cs) and the Entity Framework provider (EntityFramework.cs) both run their commands
+// through Session.
 using System;
 using System.Collections.Generic;
 using System.Data;
