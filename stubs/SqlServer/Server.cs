@@ -50,13 +50,11 @@ namespace SqlServerStandIn
         {
             (R(@"^[ \t]*SET[ \t]+(ANSI_\w+|QUOTED_IDENTIFIER|NOCOUNT)[ \t]+(ON|OFF)[ \t]*;?[ \t\r]*$"), ""),
             (R(@"(\[dbo\]|\bdbo)\."), ""),
-            (R(@"(?<![\w'])N'"), "'"),
             (R(@"\binsert\s+(?!into\b)"), "insert into "),
             (R(@"(?<!\bon\s+)\bdelete\s+(?!from\b)"), "delete from "),
             (R(@"\bCOUNT_BIG\s*\("), "COUNT("),
-            (R(@"\bcast\s*\(\s*('[^']*')\s+as\s+uniqueidentifier\s*\)"), "lower($1)"),
-            (R(@"\bconvert\s*\(\s*datetime2?\s*,\s*('[^']*')\s*,\s*121\s*\)"), "$1"),
-            (R(@"\bSERVERPROPERTY\s*\(\s*'(\w+)'\s*\)"), "@__server_$1"),
+            (R(@"\bcast\s*\(\s*(\x01\d+\x02)\s+as\s+uniqueidentifier\s*\)"), "lower($1)"),
+            (R(@"\bconvert\s*\(\s*datetime2?\s*,\s*(\x01\d+\x02)\s*,\s*121\s*\)"), "$1"),
             (R(@"\(\s*max\s*\)"), ""),
             (R(@"\b(NON)?CLUSTERED\b"), ""),
             (R(@"\b(TEXTIMAGE_)?ON\s+\[PRIMARY\]"), ""),
@@ -71,11 +69,20 @@ namespace SqlServerStandIn
             (R(@"\bCOLLATE\s+(?!NOCASE\b|BINARY\b|RTRIM\b)\w+"), "COLLATE NOCASE"),
         };
         static readonly Regex TextType = R(@"(?<=[\w\]""]\s+)(\[?\bn?(?:var)?char\]?(?:\s*\(\s*\d+\s*\))?|\[?\bn?text\]?)(?!\s*COLLATE)(?=[\s,)])");
+        // String literals (N'…' loses its N) and comments, kept out of the rewrites.
+        static readonly Regex Literal = R(@"--[^\n]*|(?:(?<!\w)N)?('(?:[^']|'')*')");
         static readonly Regex Top = R(@"\bTOP\s*(?:\(\s*([^)]+?)\s*\)|(\d+))\s*");
 
         /// <summary>T-SQL rewritten for SQLite.</summary>
         public static string Rewrite(string sql)
         {
+            var literals = new List<string>();
+            sql = R(@"\bSERVERPROPERTY\s*\(\s*N?'(\w+)'\s*\)").Replace(sql, "@__server_$1");
+            sql = Literal.Replace(sql, m =>
+            {
+                literals.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Value);
+                return "\x01" + (literals.Count - 1) + "\x02";
+            });
             foreach (var (rx, to) in Rules)
                 sql = rx.Replace(sql, to);
             if (R(@"\bCREATE\s+TABLE\b").IsMatch(sql))   // SQL Server compares text case-insensitively
@@ -84,12 +91,11 @@ namespace SqlServerStandIn
             {
                 int i = m.Index + m.Length, depth = 0;
                 for (; i < sql.Length && !(sql[i] == ';' && depth == 0); i++)
-                    if (sql[i] == '\'') i = sql.IndexOf('\'', i + 1);
-                    else if (sql[i] == '(') depth++;
+                    if (sql[i] == '(') depth++;
                     else if (sql[i] == ')' && --depth < 0) break;
                 sql = sql.Substring(0, m.Index) + sql.Substring(m.Index + m.Length, i - m.Index - m.Length) + " LIMIT " + (m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value) + " " + sql.Substring(i);
             }
-            return sql;
+            return Regex.Replace(sql, @"\x01(\d+)\x02", m => literals[int.Parse(m.Groups[1].Value)]);
         }
 
         /// <summary>A value as SQLite should keep it so that comparisons hold.</summary>
@@ -156,7 +162,7 @@ namespace SqlServerStandIn
 
         int NonQuery(string sql, IEnumerable<DbParameter> parameters)
         {
-            if (Server.Rewrite(sql).Trim(' ', '\t', '\r', '\n', ';').Length == 0)
+            if (Regex.Replace(Server.Rewrite(sql), @"--[^\n]*|[\s;]", "").Length == 0)
                 return 0;
             using (var cmd = Command(sql, parameters))
                 return cmd.ExecuteNonQuery();
