@@ -8,6 +8,7 @@ using System.IO;
 using System.Data.Objects;
 using EntityModelCodeGenerator;
 using DRAREREX.VideosrvLibrary;
+using DRAREREX.Misc;
 
 namespace DRAREREX.videosrv_e
 {
@@ -225,7 +226,7 @@ namespace DRAREREX.videosrv_e
         {
             get
             {
-                var result = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "AviPlayerPath", String.Empty) ?? String.Empty;
+                var result = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "AviPlayerPath", String.Empty) ?? String.Empty;
                 if (result.Length > 0)
                     return result;
 
@@ -368,17 +369,17 @@ namespace DRAREREX.videosrv_e
                 DbConnector.Instance.MonitorSstvContext.SaveChanges();
             }
 
-            _vhostPath = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FolderLog", String.Empty) ?? String.Empty;
-            _downloadPath = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "ExportPath", String.Empty) ?? String.Empty;
-            _intellectPath = RegistryInfo.GetValueUsingFullPath(
+            _vhostPath = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FolderLog", String.Empty) ?? String.Empty;
+            _downloadPath = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "ExportPath", String.Empty) ?? String.Empty;
+            _intellectPath = DRAREREXRegInfo.GetValueUsingFullPath(
                 @"SOFTWARE\DRAREREX\Intellect", "InstallPath", String.Empty) ?? String.Empty;
-            _queryEnable = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FileQueryEnable", String.Empty) ?? String.Empty;
-            _queryPath = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FileQueryPath", String.Empty) ?? String.Empty;
-            _installType = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "InstallType", String.Empty) ?? String.Empty;
-            var ipAddress = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "IPAddress", String.Empty) ?? String.Empty;
-            var ipPort = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "IPPort", String.Empty) ?? String.Empty;
+            _queryEnable = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FileQueryEnable", String.Empty) ?? String.Empty;
+            _queryPath = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "FileQueryPath", String.Empty) ?? String.Empty;
+            _installType = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "InstallType", String.Empty) ?? String.Empty;
+            var ipAddress = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "IPAddress", String.Empty) ?? String.Empty;
+            var ipPort = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "IPPort", String.Empty) ?? String.Empty;
 
-            var currCodePage = RegistryInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "CodePage", String.Empty) ?? String.Empty;
+            var currCodePage = DRAREREXRegInfo.GetValueUsingFullPath(PRODUCT_REG_KEY, "CodePage", String.Empty) ?? String.Empty;
 
             // CodePage is optional; every other value listed here is required.
             if (String.IsNullOrEmpty(_vhostPath) || String.IsNullOrEmpty(_downloadPath) || String.IsNullOrEmpty(_intellectPath) ||

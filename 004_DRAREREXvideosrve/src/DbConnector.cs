@@ -54,7 +54,7 @@ namespace DRAREREX.videosrv_e
             // For the CSK and ARMCSK install types, the MonitorSSTV string comes from the
             // connection-string store unencrypted. Otherwise it is read from the registry and
             // passed through decrypts, which rewrites it in place.
-            var installType = RegistryInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\VHOST\\VHostService", "InstallType", string.Empty);
+            var installType = DRAREREXRegInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\VHOST\\VHostService", "InstallType", string.Empty);
             if (installType.CompareTo("CSK") == 0 || installType.CompareTo("ARMCSK") == 0)
             {
                 _monitorSstvdbConnStr = DRAREREX.IIDK.DrarerexConnectionString.Get("monitorsstv");
@@ -65,7 +65,7 @@ namespace DRAREREX.videosrv_e
             }
             else
             {
-                _monitorSstvdbConnStr = RegistryInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\MonitorSSTV", "MONCONNECT", string.Empty);
+                _monitorSstvdbConnStr = DRAREREXRegInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\MonitorSSTV", "MONCONNECT", string.Empty);
                 if (string.IsNullOrEmpty(_monitorSstvdbConnStr))
                 {
                     throw new Exception("Can't read MonitorConnStr from registry");
