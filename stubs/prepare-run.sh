@@ -20,7 +20,7 @@ cp "$BIN/localization/videosrv_e.resources.dll" "$INTELLECT/Languages/$LANGUAGE/
 
 # Written through Mono's own registry code, so the values merge with what is already there.
 csharp -e "
-void Set(string key, string name, string value) { Microsoft.Win32.Registry.SetValue(@\"HKEY_LOCAL_MACHINE\\SOFTWARE\\\" + key, name, value); }
+System.Action<string, string, string> Set = (key, name, value) => Microsoft.Win32.Registry.SetValue(@\"HKEY_LOCAL_MACHINE\\SOFTWARE\\\" + key, name, value);
 Set(@\"DRAREREX\Intellect\", \"InstallPath\", @\"$INTELLECT\");
 Set(@\"DRAREREX\Intellect\", \"Language\", \"$LANGUAGE\");
 Set(@\"DRAREREX\Intellect\DB\", \"data\", @\"$OLEDB;Initial Catalog=intellect\");

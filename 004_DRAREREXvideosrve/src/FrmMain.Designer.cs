@@ -15,12 +15,10 @@ namespace DRAREREX.videosrv_e
 
         private void InitializeComponent()
         {
-            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmMain));
             this.statusStrip = new System.Windows.Forms.StatusStrip();
             this.lblDbLinkOk = new System.Windows.Forms.ToolStripStatusLabel();
             this.lblDbLinkLost = new System.Windows.Forms.ToolStripStatusLabel();
-            this.tmrConnect = new System.Windows.Forms.Timer(this.components);
             this.statusStrip.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -44,11 +42,6 @@ namespace DRAREREX.videosrv_e
             this.lblDbLinkLost.Name = "lblDbLinkLost";
             resources.ApplyResources(this.lblDbLinkLost, "lblDbLinkLost");
             // 
-            // tmrConnect
-            // 
-            this.tmrConnect.Interval = 100;
-            this.tmrConnect.Tick += new System.EventHandler(this.tmrConnect_Tick);
-            // 
             // FrmMain
             // 
             resources.ApplyResources(this, "$this");
@@ -66,6 +59,5 @@ namespace DRAREREX.videosrv_e
         private System.Windows.Forms.StatusStrip statusStrip;
         private System.Windows.Forms.ToolStripStatusLabel lblDbLinkOk;
         private System.Windows.Forms.ToolStripStatusLabel lblDbLinkLost;
-        private System.Windows.Forms.Timer tmrConnect;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace DRAREREX.videosrv_e
@@ -19,15 +18,22 @@ namespace DRAREREX.videosrv_e
 
         private void FrmMain_Shown(object sender, EventArgs e)
         {
-            // Соединение начинается после показа окна, чтобы окно успело отрисоваться
-            tmrConnect.Start();
+            // Соединение начинается после показа окна
+            BeginInvoke(new MethodInvoker(connect));
         }
 
-        private void tmrConnect_Tick(object sender, EventArgs e)
+        private void connect()
         {
-            tmrConnect.Stop();
-            // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
-            _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
+            try
+            {
+                // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
+                _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
+            }
+            catch (Exception ex)
+            {
+                // Ошибка идёт в обработчик Program, как ошибки окна (Mono не передаёт ему ошибки BeginInvoke)
+                Application.OnThreadException(ex);
+            }
         }
 
         /// <summary>
