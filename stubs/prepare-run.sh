@@ -41,6 +41,6 @@ Set(vhost, \"CodePage\", \"1251\");
 for db in "monitorsstv MonitorSSTV.sql" "data OBJ_VIDEOSRV_S.sql"; do
   set -- $db
   mono "$UPDATE_DATABASE" "$1" --delete >/dev/null 2>&1 || true
-  mono "$UPDATE_DATABASE" "$1" "$REPO/004_DRAREREXvideosrve/sql/$2" || { echo "update_database $1 $2 failed (see its .log)" >&2; exit 1; }
+  out=$(mono "$UPDATE_DATABASE" "$1" "$REPO/004_DRAREREXvideosrve/sql/$2" 2>&1) || { echo "$out" >&2; echo "update_database $1 $2 failed" >&2; exit 1; }
 done
 echo "Prepared: registry $MONO_REGISTRY_PATH, folders under $RUN_ROOT"
