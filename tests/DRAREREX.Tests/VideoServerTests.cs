@@ -1,0 +1,191 @@
+using System;
+using System.ComponentModel;
+using System.Data.Objects;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Resources;
+using System.Text;
+using System.Threading;
+using DRAREREX.videosrv_e;
+using DRAREREX.VideosrvLibrary;
+using EntityModelCodeGenerator;
+using Microsoft.Win32;
+using Xunit;
+
+namespace DRAREREX.Tests
+{
+    /// <summary>
+    /// videosrv_e's classes in this process against the stand-ins: a run prepared by stubs/prepare-run.sh
+    /// in a private folder (registry, SQLite databases), the video server stand-in started on a free port.
+    /// Mono reads MONO_REGISTRY_PATH once, so every in-process test of videosrv_e shares this one run.
+    /// </summary>
+    public sealed class VideosrvRun
+    {
+        public static readonly Lazy<VideosrvRun> Shared = new Lazy<VideosrvRun>(() => new VideosrvRun());
+        public readonly ProgramRun Run = new ProgramRun();
+        public readonly StringBuilder VHostOutput = new StringBuilder();
+        public static readonly Assembly App = typeof(SearchWorker).Assembly;
+        public string Export => Path.Combine(Run.Root, "export");
+        public string Journal => Path.Combine(Run.Root, "journal.txt");
+
+        private VideosrvRun()
+        {
+            string sql = Path.Combine(Run.Root, "sql");
+            var prepare = Start("bash", Path.Combine(ProgramRun.RepoRoot, "stubs", "prepare-run.sh"), sql);
+            string output = prepare.StandardOutput.ReadToEnd() + prepare.StandardError.ReadToEnd();
+            prepare.WaitForExit();
+            Assert.True(prepare.ExitCode == 0, output);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Run.Registry);
+            Environment.SetEnvironmentVariable("MSSQL_STANDIN_DIR", sql);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+            const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\BraviZa\VHOST\VHostService";
+            Registry.SetValue(key, "IPPort", port);
+            Registry.SetValue(key, "SearchJournal", Journal);
+
+            var started = new ManualResetEventSlim();
+            var vhost = Start("mono", Path.Combine(ProgramRun.OutputOf("stubs/vhost"), "vhost.exe"), sql);
+            vhost.OutputDataReceived += (s, e) => { lock (VHostOutput) VHostOutput.AppendLine(e.Data); started.Set(); };
+            vhost.BeginOutputReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { vhost.Kill(); } catch (InvalidOperationException) { } Run.Dispose(); };
+            Assert.True(started.Wait(30000), "the video server stand-in did not start");
+        }
+
+        private Process Start(string program, string file, string sql)
+        {
+            var info = new ProcessStartInfo(program, "\"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Run.Registry;
+            info.EnvironmentVariables["HOME"] = Run.Home;
+            info.EnvironmentVariables["RUN_ROOT"] = Run.Root;
+            info.EnvironmentVariables["MSSQL_STANDIN_DIR"] = sql;
+            return Process.Start(info);
+        }
+
+        public static object Get(string type, string property, object target = null) =>
+            App.GetType("DRAREREX.videosrv_e." + type).GetProperty(property, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .GetValue(target ?? Get(type, "Instance"));
+
+        /// <summary>This thread's context (DbConnector keeps one per thread).</summary>
+        public static MonitorSSTVEntities Context => (MonitorSSTVEntities)Get("DbConnector", "MonitorSstvContext");
+
+        public static string Resource(string name) =>
+            new ResourceManager("DRAREREX.videosrv_e.Properties.Resources", App).GetString(name);
+    }
+
+    public class VideoServerTests
+    {
+        private readonly VideosrvRun _run = VideosrvRun.Shared.Value;
+
+        private static string SecureCode => (string)VideosrvRun.Get("AppSettings", "SecureCode");
+
+        /// <summary>A frames task stored in DlTasks as TaskFrames stores it, and its request.</summary>
+        private static (DlTasks Task, DownloadQuery Query) NewFramesTask(string atm, DateTime time, int frames)
+        {
+            var task = new DlTasks
+            {
+                TaskID = Guid.NewGuid(), ClientID = (Guid)VideosrvRun.Get("AppSettings", "ClientId"), AtmID = atm, Type = (int)TaskType.Frames,
+                Status = (int)TaskStatus.New, CreatedAt = DateTime.Now, ShouldStartAt = DateTime.Now, CameraNum = 1, CameraID = 5,
+                CameraTime = time, Timeout = 30, FramesCount = frames, FramesDistance = 200
+            };
+            VideosrvRun.Context.DlTasks.AddObject(task);
+            VideosrvRun.Context.SaveChanges();
+            return (task, new DownloadQuery
+            {
+                Type = DownloadQueryType.Frame, NumbATM = atm, CamId = task.CameraID, CameraNum = task.CameraNum, CameraTime = time,
+                FramesCount = frames, FramesDistance = 200, SecureCode = SecureCode
+            });
+        }
+
+        private static RunWorkerCompletedEventArgs RunToEnd(BackgroundWorker worker, object argument, Action whileRunning = null)
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                RunWorkerCompletedEventArgs result = null;
+                worker.RunWorkerCompleted += (s, e) => { result = e; done.Set(); };
+                worker.RunWorkerAsync(argument);
+                whileRunning?.Invoke();
+                Assert.True(done.Wait(60000), "the worker did not finish");
+                worker.Dispose();
+                Assert.Null(result.Error);
+                return result;
+            }
+        }
+
+        /// <summary>LoadWorker on a stored task, as the program starts it: the video server from AppSettings, the task's timeout.</summary>
+        private static DlTasks Load(DlTasks task, DownloadQuery query, double timeout, Action<BackgroundWorker> whileRunning = null)
+        {
+            var endPoint = (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
+            var worker = (BackgroundWorker)Activator.CreateInstance(VideosrvRun.App.GetType("DRAREREX.videosrv_e.LoadWorker"), endPoint, task.TaskID, timeout, 0);
+            RunToEnd(worker, query, whileRunning == null ? (Action)null : () => whileRunning(worker));
+            VideosrvRun.Context.Refresh(RefreshMode.StoreWins, task);
+            return task;
+        }
+
+        [Fact]
+        public void FramesTaskRunsToDoneWithItsFrames()
+        {
+            var (task, query) = NewFramesTask("ATM1", DateTime.Today.AddDays(-1).Add(new TimeSpan(0, 10, 20, 30, 450)), 3);
+            Load(task, query, task.Timeout);
+            Assert.Equal((int)TaskStatus.Done, task.Status);
+            Assert.Equal(Path.Combine(_run.Export, "OTHER", Environment.MachineName, task.CameraTime.ToString("MM_yyyy")), task.Path.Replace('\\', '/'));
+            var frames = DownloadTaskHelper.GetFramesFilenames(task).ToList();
+            Assert.Equal(3, frames.Count);
+            Assert.All(frames, f => Assert.True(File.Exists(Path.Combine(task.Path.Replace('\\', '/'), f)), f));
+        }
+
+        [Fact]
+        public void TimeOutEndsTheTaskInNetworkErrorWithTheTimeOutText()
+        {
+            var (task, query) = NewFramesTask("ATM2", DateTime.Today.AddDays(-1).AddHours(11), 100);
+            Load(task, query, 0.3);
+            Assert.Equal((int)TaskStatus.NetworkError, task.Status);
+            Assert.Equal(VideosrvRun.Resource("MES_ERR_TIME_IS_OUT"), task.Description);
+        }
+
+        [Fact]
+        public void CancelEndsTheTaskPausedAfterTheStopMessage()
+        {
+            var (task, query) = NewFramesTask("ATM3", DateTime.Today.AddDays(-1).AddHours(12), 100);
+            Load(task, query, task.Timeout, worker => { Thread.Sleep(1000); worker.CancelAsync(); });
+            Assert.Equal((int)TaskStatus.Paused, task.Status);
+            lock (_run.VHostOutput)
+                Assert.Contains("Stop: ATM3", _run.VHostOutput.ToString());
+            Assert.Empty(DownloadTaskHelper.GetFramesFilenames(task).Where(f => File.Exists(Path.Combine(_run.Export, "OTHER", Environment.MachineName, task.CameraTime.ToString("MM_yyyy"), f))));
+        }
+
+        [Fact]
+        public void ErrorCodeEndsTheTaskWithItsText()
+        {
+            // The archive holds nothing of the future: the server answers with its seek error.
+            var (task, query) = NewFramesTask("ATM4", DateTime.Now.AddDays(1), 3);
+            Load(task, query, task.Timeout);
+            Assert.Equal((int)TaskStatus.Unknown, task.Status);
+            Assert.Equal(VideosrvRun.Resource("RC_SEEK_FAIL"), task.Description);
+        }
+
+        [Fact]
+        public void SearchReachesItsResultFileWithTheMatchingTitles()
+        {
+            var day = DateTime.Today.AddDays(-2);
+            File.WriteAllLines(_run.Journal, new[]
+            {
+                day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;1;Card inserted",
+                day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;2;Cash taken",
+                day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM8;1;Card inserted",
+                day.AddHours(20).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;1;Card inserted",
+            });
+            string resultFile = string.Format(Stuff.ANSWER_FILE_PATTERN, _run.Export, SecureCode).Replace('\\', '/');
+            var endPoint = (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
+            var request = new SearchRequest { NumbATM = "ATM7", SecureCode = SecureCode, DateFrom = day, DateTo = day.AddHours(12), Text = "card" };
+            var result = RunToEnd(new SearchWorker(endPoint, resultFile, 30), request);
+            Assert.Equal(0, ((DataResponse)result.Result).RespCode);
+            Assert.Equal(new[] { day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;1;Card inserted" }, File.ReadAllLines(resultFile));
+        }
+    }
+}
