@@ -55,6 +55,8 @@ namespace DRAREREX.Tests
             vhost.BeginOutputReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { vhost.Kill(); } catch (InvalidOperationException) { } Run.Dispose(); };
             Assert.True(started.Wait(30000), "the video server stand-in did not start");
+            // DbConnector retries without end while the database stand-in does not answer
+            Assert.True(System.Threading.Tasks.Task.Run(() => Get("AppSettings", "ClientId")).Wait(120000), "videosrv_e did not reach the database stand-in");
         }
 
         private Process Start(string program, string file, string sql)
@@ -154,8 +156,7 @@ namespace DRAREREX.Tests
             var (task, query) = NewFramesTask("ATM3", DateTime.Today.AddDays(-1).AddHours(12), 100);
             Load(task, query, task.Timeout, worker => { Thread.Sleep(1000); worker.CancelAsync(); });
             Assert.Equal((int)TaskStatus.Paused, task.Status);
-            lock (_run.VHostOutput)
-                Assert.Contains("Stop: ATM3", _run.VHostOutput.ToString());
+            Assert.True(SpinWait.SpinUntil(() => { lock (_run.VHostOutput) return _run.VHostOutput.ToString().Contains("Stop: ATM3"); }, 10000), "no stop message");
             Assert.Empty(DownloadTaskHelper.GetFramesFilenames(task).Where(f => File.Exists(Path.Combine(_run.Export, "OTHER", Environment.MachineName, task.CameraTime.ToString("MM_yyyy"), f))));
         }
 
