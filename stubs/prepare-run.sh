@@ -20,7 +20,7 @@ cp "$BIN/localization/videosrv_e.resources.dll" "$INTELLECT/Languages/$LANGUAGE/
 
 # Written through Mono's own registry code, so the values merge with what is already there.
 csharp -e "
-void Set(string key, string name, string value) { Microsoft.Win32.Registry.SetValue(@\"HKEY_LOCAL_MACHINE\\SOFTWARE\\\" + key, name, value); }
+System.Action<string, string, string> Set = (key, name, value) => Microsoft.Win32.Registry.SetValue(@\"HKEY_LOCAL_MACHINE\\SOFTWARE\\\" + key, name, value);
 Set(@\"DRAREREX\Intellect\", \"InstallPath\", @\"$INTELLECT\");
 Set(@\"DRAREREX\Intellect\", \"Language\", \"$LANGUAGE\");
 Set(@\"DRAREREX\Intellect\DB\", \"data\", @\"$OLEDB;Initial Catalog=intellect\");
@@ -41,6 +41,6 @@ Set(vhost, \"CodePage\", \"1251\");
 for db in "monitorsstv MonitorSSTV.sql" "data OBJ_VIDEOSRV_S.sql"; do
   set -- $db
   mono "$UPDATE_DATABASE" "$1" --delete >/dev/null 2>&1 || true
-  mono "$UPDATE_DATABASE" "$1" "$REPO/004_DRAREREXvideosrve/sql/$2" || { echo "update_database $1 $2 failed (see its .log)" >&2; exit 1; }
+  out=$(mono "$UPDATE_DATABASE" "$1" "$REPO/004_DRAREREXvideosrve/sql/$2" 2>&1) || { echo "$out" >&2; echo "update_database $1 $2 failed" >&2; exit 1; }
 done
 echo "Prepared: registry $MONO_REGISTRY_PATH, folders under $RUN_ROOT"

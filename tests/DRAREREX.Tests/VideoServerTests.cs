@@ -1,3 +1,4 @@
+extern alias videosrv;
 using System;
 using System.ComponentModel;
 using System.Data.Objects;
@@ -10,9 +11,9 @@ using System.Reflection;
 using System.Resources;
 using System.Text;
 using System.Threading;
-using DRAREREX.videosrv_e;
-using DRAREREX.VideosrvLibrary;
-using EntityModelCodeGenerator;
+using videosrv::DRAREREX.videosrv_e;
+using videosrv::DRAREREX.VideosrvLibrary;
+using videosrv::EntityModelCodeGenerator;
 using Microsoft.Win32;
 using Xunit;
 
