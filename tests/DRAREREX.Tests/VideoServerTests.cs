@@ -1,4 +1,3 @@
-extern alias videosrv;
 using System;
 using System.ComponentModel;
 using System.Data.Objects;
@@ -11,9 +10,9 @@ using System.Reflection;
 using System.Resources;
 using System.Text;
 using System.Threading;
-using videosrv::DRAREREX.videosrv_e;
-using videosrv::DRAREREX.VideosrvLibrary;
-using videosrv::EntityModelCodeGenerator;
+using DRAREREX.videosrv_e;
+using DRAREREX.VideosrvLibrary;
+using EntityModelCodeGenerator;
 using Microsoft.Win32;
 using Xunit;
 
