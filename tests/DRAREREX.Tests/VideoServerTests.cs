@@ -21,18 +21,19 @@ namespace DRAREREX.Tests
     /// <summary>
     /// videosrv_e's classes in this process against the stand-ins: a run prepared by stubs/prepare-run.sh
     /// in a private folder (registry, SQLite databases), the video server stand-in started on a free port.
-    /// Mono reads MONO_REGISTRY_PATH once, so every in-process test of videosrv_e shares this one run.
+    /// Mono reads MONO_REGISTRY_PATH once, so every in-process test of videosrv_e shares this one run
+    /// (the collection below).
     /// </summary>
-    public sealed class VideosrvRun
+    public sealed class VideosrvRun : IDisposable
     {
-        public static readonly Lazy<VideosrvRun> Shared = new Lazy<VideosrvRun>(() => new VideosrvRun());
         public readonly ProgramRun Run = new ProgramRun();
+        private readonly Process _vhost;
         public readonly StringBuilder VHostOutput = new StringBuilder();
         public static readonly Assembly App = typeof(SearchWorker).Assembly;
         public string Export => Path.Combine(Run.Root, "export");
         public string Journal => Path.Combine(Run.Root, "journal.txt");
 
-        private VideosrvRun()
+        public VideosrvRun()
         {
             string sql = Path.Combine(Run.Root, "sql");
             var prepare = Start("bash", Path.Combine(ProgramRun.RepoRoot, "stubs", "prepare-run.sh"), sql);
@@ -45,18 +46,31 @@ namespace DRAREREX.Tests
             listener.Start();
             string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             listener.Stop();
-            const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\BraviZa\VHOST\VHostService";
-            Registry.SetValue(key, "IPPort", port);
-            Registry.SetValue(key, "SearchJournal", Journal);
+            using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BraviZa\VHOST\VHostService", true))
+            {
+                key.SetValue("IPPort", port);
+                key.SetValue("SearchJournal", Journal);
+                key.Flush(); // Mono writes the file only a few seconds later otherwise
+            }
 
-            var started = new ManualResetEventSlim();
-            var vhost = Start("mono", Path.Combine(ProgramRun.OutputOf("stubs/vhost"), "vhost.exe"), sql);
-            vhost.OutputDataReceived += (s, e) => { lock (VHostOutput) VHostOutput.AppendLine(e.Data); started.Set(); };
-            vhost.BeginOutputReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { vhost.Kill(); } catch (InvalidOperationException) { } Run.Dispose(); };
-            Assert.True(started.Wait(30000), "the video server stand-in did not start");
             // DbConnector retries without end while the database stand-in does not answer
             Assert.True(System.Threading.Tasks.Task.Run(() => Get("AppSettings", "ClientId")).Wait(120000), "videosrv_e did not reach the database stand-in");
+
+            var started = new ManualResetEventSlim();
+            _vhost = Start("mono", Path.Combine(ProgramRun.OutputOf("stubs/vhost"), "vhost.exe"), sql);
+            DataReceivedEventHandler add = (s, e) => { lock (VHostOutput) VHostOutput.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("VHost")) started.Set(); };
+            _vhost.OutputDataReceived += add;
+            _vhost.ErrorDataReceived += add;
+            _vhost.BeginOutputReadLine();
+            _vhost.BeginErrorReadLine();
+            Assert.True(started.Wait(30000), "the video server stand-in did not start: " + VHostOutput);
+        }
+
+        public void Dispose()
+        {
+            if (!_vhost.HasExited)
+                _vhost.Kill();
+            Run.Dispose();
         }
 
         private Process Start(string program, string file, string sql)
@@ -66,12 +80,16 @@ namespace DRAREREX.Tests
             info.EnvironmentVariables["HOME"] = Run.Home;
             info.EnvironmentVariables["RUN_ROOT"] = Run.Root;
             info.EnvironmentVariables["MSSQL_STANDIN_DIR"] = sql;
+            info.EnvironmentVariables["CONFIGURATION"] = new DirectoryInfo(ProgramRun.OutputOf("")).Parent.Name;
             return Process.Start(info);
         }
 
-        public static object Get(string type, string property, object target = null) =>
-            App.GetType("DRAREREX.videosrv_e." + type).GetProperty(property, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .GetValue(target ?? Get(type, "Instance"));
+        /// <summary>A property of one of videosrv_e's internal classes (of its Instance, if not static).</summary>
+        public static object Get(string type, string property)
+        {
+            var p = App.GetType("DRAREREX.videosrv_e." + type).GetProperty(property, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return p.GetValue(p.GetGetMethod(true).IsStatic ? null : Get(type, "Instance"));
+        }
 
         /// <summary>This thread's context (DbConnector keeps one per thread).</summary>
         public static MonitorSSTVEntities Context => (MonitorSSTVEntities)Get("DbConnector", "MonitorSstvContext");
@@ -80,9 +98,18 @@ namespace DRAREREX.Tests
             new ResourceManager("DRAREREX.videosrv_e.Properties.Resources", App).GetString(name);
     }
 
+    [CollectionDefinition("videosrv_e in this process")]
+    public class VideosrvCollection : ICollectionFixture<VideosrvRun> { }
+
+    [Collection("videosrv_e in this process")]
     public class VideoServerTests
     {
-        private readonly VideosrvRun _run = VideosrvRun.Shared.Value;
+        private readonly VideosrvRun _run;
+
+        public VideoServerTests(VideosrvRun run)
+        {
+            _run = run;
+        }
 
         private static string SecureCode => (string)VideosrvRun.Get("AppSettings", "SecureCode");
 
@@ -157,7 +184,7 @@ namespace DRAREREX.Tests
             Load(task, query, task.Timeout, worker => { Thread.Sleep(1000); worker.CancelAsync(); });
             Assert.Equal((int)TaskStatus.Paused, task.Status);
             Assert.True(SpinWait.SpinUntil(() => { lock (_run.VHostOutput) return _run.VHostOutput.ToString().Contains("Stop: ATM3"); }, 10000), "no stop message");
-            Assert.Empty(DownloadTaskHelper.GetFramesFilenames(task).Where(f => File.Exists(Path.Combine(_run.Export, "OTHER", Environment.MachineName, task.CameraTime.ToString("MM_yyyy"), f))));
+            Assert.DoesNotContain(DownloadTaskHelper.GetFramesFilenames(task), f => File.Exists(Path.Combine(_run.Export, "OTHER", Environment.MachineName, task.CameraTime.ToString("MM_yyyy"), f)));
         }
 
         [Fact]
