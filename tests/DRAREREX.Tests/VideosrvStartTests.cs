@@ -48,7 +48,13 @@ namespace DRAREREX.Tests
                 return Output.Contains(text);
             }
 
-            public bool Exited(int seconds) => _process.WaitForExit(seconds * 1000);
+            public bool Exited(int seconds)
+            {
+                if (!_process.WaitForExit(seconds * 1000))
+                    return false;
+                _process.WaitForExit(); // the rest of the output
+                return true;
+            }
 
             public void Dispose()
             {
