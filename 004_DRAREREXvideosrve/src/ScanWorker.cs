@@ -45,16 +45,16 @@ namespace DRAREREX.videosrv_e
             // before this line.
             if (files.Length > 0 && File.Exists(string.Format("{0}\\{1}"
                                          , AppSettings.Instance.QueryPathIn
-                                         , files[0])))
+                                         , files[0].Name)))
             {
                 Stuff.LogEx("", false);
 
                 Stuff.LogEx(string.Format("{0} File found into {1}"
-                                , files[0]
+                                , files[0].Name
                                 , AppSettings.Instance.QueryPathIn), false);
 
                 _xmlSettings.fileNameXml = string.Format("{0}",
-                                                 files[0]);
+                                                 files[0].Name);
 
                 // The file is moved out of the inbox before parsing, so a later scan cannot pick
                 // up the same request again, even if parsing throws.
