@@ -41,7 +41,6 @@ namespace DRAREREX.Tests
             prepare.WaitForExit();
             Assert.True(prepare.ExitCode == 0, output);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Run.Registry);
-            Environment.SetEnvironmentVariable("MSSQL_STANDIN_DIR", sql);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
@@ -52,6 +51,14 @@ namespace DRAREREX.Tests
                 key.SetValue("SearchJournal", Journal);
                 key.Flush(); // Mono writes the file only a few seconds later otherwise
             }
+            // A rooted Data Source is the SQL Server stand-in's folder: this run's databases, without setting
+            // MSSQL_STANDIN_DIR in this process (the other tests' programs would inherit it)
+            foreach (var (path, name) in new[] { (@"SOFTWARE\DRAREREX\Intellect\DB", "data"), (@"SOFTWARE\DRAREREX\Intellect\DB", "monitorsstv"), (@"SOFTWARE\BraviZa\MonitorSSTV", "MONCONNECT") })
+                using (var key = Registry.LocalMachine.OpenSubKey(path, true))
+                {
+                    key.SetValue(name, ((string)key.GetValue(name)).Replace("Data Source=127.0.0.1", "Data Source=" + sql));
+                    key.Flush();
+                }
 
             // DbConnector retries without end while the database stand-in does not answer
             Assert.True(System.Threading.Tasks.Task.Run(() => Get("AppSettings", "ClientId")).Wait(120000), "videosrv_e did not reach the database stand-in");
