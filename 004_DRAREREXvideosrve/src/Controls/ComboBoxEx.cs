@@ -94,7 +94,7 @@ namespace DRAREREX.videosrv_e.Controls
 
             e.Graphics.DrawString(Items[e.Index].ToString(), Font, new SolidBrush(ForeColor), new RectangleF(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
 
-            Invalidate();
+            if (DroppedDown) Invalidate();
         }
 
         protected override void OnPaint(PaintEventArgs pe)
