@@ -31,7 +31,7 @@ Set(vhost, \"FolderLog\", @\"$VHOST\");
 Set(vhost, \"ExportPath\", @\"$EXPORT\");
 Set(vhost, \"FileQueryEnable\", \"1\");
 Set(vhost, \"FileQueryPath\", @\"$QUERY\");
-Set(vhost, \"InstallType\", \"ARM\");
+Set(vhost, \"InstallType\", \"Client\");
 Set(vhost, \"IPAddress\", \"127.0.0.1\");
 Set(vhost, \"IPPort\", \"7755\");
 Set(vhost, \"CodePage\", \"1251\");
