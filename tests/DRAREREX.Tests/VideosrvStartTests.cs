@@ -104,7 +104,7 @@ namespace DRAREREX.Tests
         }
 
         [Fact]
-        public void WithoutTheResourcesDllAnErrorIsShownBeforeTheSingleInstanceCheck()
+        public void WithoutTheResourcesDllAnErrorBoxIsShownAndTheProgramExitsBeforeTheSingleInstanceCheck()
         {
             using (var run = Prepare())
             {
@@ -115,6 +115,15 @@ namespace DRAREREX.Tests
                 {
                     Assert.True(app.WaitFor("Resource file not found"), app.Output);
                     Assert.True(second.WaitFor("Resource file not found"), second.Output);
+                    // each shows its error box (caption from the exe's own resources) and exits once it is answered
+                    for (int i = 0; i < 60 && !(app.Exited(0) && second.Exited(0)); i++, Thread.Sleep(500))
+                    {
+                        var search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^MES_ERROR_CAPTION$") { UseShellExecute = false, RedirectStandardOutput = true });
+                        foreach (var window in search.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                            Process.Start("xdotool", "key --window " + window.Trim() + " Return").WaitForExit();
+                        search.WaitForExit();
+                    }
+                    Assert.True(app.Exited(0) && second.Exited(0), app.Output + second.Output);
                 }
             }
         }
