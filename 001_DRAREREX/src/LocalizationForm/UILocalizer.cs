@@ -41,14 +41,15 @@ namespace DRAREREX.LocalizationForm
         }
 
         /// <summary>
-        /// Применяет к форме и её компонентам (полям формы, по их именам, как дизайнер) ресурсы формы из сборки
+        /// Применяет к форме и её компонентам (полям формы, по их именам, как дизайнер) ресурсы их классов из сборки
         /// локализации, как ComponentResourceManager.ApplyResources.
         /// </summary>
         public void Localize(Form form)
         {
-            var resources = new FormResourceManager(GetResourceManager(form.GetType()));
             for (Type t = form.GetType(); t != typeof(Form); t = t.BaseType)
             {
+                // Поля каждого класса формы берут ресурсы своего класса (у базовой формы свой .resx).
+                var resources = new FormResourceManager(GetResourceManager(t));
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     var component = typeof(IComponent).IsAssignableFrom(field.FieldType) ? field.GetValue(form) : null;
@@ -56,7 +57,7 @@ namespace DRAREREX.LocalizationForm
                         resources.ApplyResources(component, field.Name);
                 }
             }
-            resources.ApplyResources(form, "$this");
+            new FormResourceManager(GetResourceManager(form.GetType())).ApplyResources(form, "$this");
         }
 
         /// <summary>
