@@ -79,6 +79,7 @@ CREATE TABLE [DlTasks] (
 	[Timeout] int NOT NULL,
 	[FramesCount] int NULL,
 	[FramesDistance] int NULL,
+	[Duration] int NULL,
 	CONSTRAINT [PK_DlTasks] PRIMARY KEY ([TaskID])
 )
 GO

@@ -159,6 +159,16 @@ namespace EntityModelCodeGenerator {
 		}
 		private Nullable<global::System.Int32> _FramesDistance;
 		/// <summary>
+		/// Длительность видеофрагмента, с (задача на видео)
+		/// </summary>
+		[EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+		[DataMemberAttribute()]
+		public Nullable<global::System.Int32> Duration {
+			get { return _Duration; }
+			set { ReportPropertyChanging("Duration"); _Duration = StructuralObject.SetValidValue(value); ReportPropertyChanged("Duration"); }
+		}
+		private Nullable<global::System.Int32> _Duration;
+		/// <summary>
 		/// The percentage of BytesTotal received, which the workers report; 0 while the total is unknown.
 		/// Not a column: the model does not map it.
 		/// </summary>
