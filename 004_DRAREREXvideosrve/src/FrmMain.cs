@@ -1,14 +1,29 @@
 using System;
-using System.Drawing;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Objects;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using EntityModelCodeGenerator;
+using DRAREREX.videosrv_e.Properties;
+using DRAREREX.VideosrvLibrary;
 
 namespace DRAREREX.videosrv_e
 {
     /// <summary>
-    /// Главное окно программы: соединение с БД и его состояние
+    /// Главное окно программы: задачи рабочего места, их запуск и приостановка, новые задачи на кадры,
+    /// открытие результатов, настройки, очередь запросов (XML) и поиск по журналу, состояние связи с БД
     /// </summary>
     public partial class FrmMain : ColorStyledForm
     {
+        private readonly Dictionary<Guid, LoadWorker> _workers = new Dictionary<Guid, LoadWorker>();
+        private readonly AutoCompleteStringCollection _titles = new AutoCompleteStringCollection();
+        private atm_list _lastObject;
+        private BackgroundWorker _queryWorker;
+
         public FrmMain()
         {
             InitializeComponent();
@@ -28,6 +43,10 @@ namespace DRAREREX.videosrv_e
             tmrConnect.Stop();
             // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
             _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
+            refreshGrid();
+            initGrid();
+            tmrTasks.Start();
+            tmrQuery.Enabled = AppSettings.Instance.QueryEnable;
         }
 
         /// <summary>
@@ -42,6 +61,309 @@ namespace DRAREREX.videosrv_e
             }
             lblDbLinkOk.Visible = isConnected;
             lblDbLinkLost.Visible = !isConnected;
+        }
+
+        #region Таблица задач
+
+        private void initGrid()
+        {
+            foreach (DataGridViewColumn column in dgvTasks.Columns)
+                column.Visible = false;
+            var i = 0;
+            Stuff.UpdateColumn(dgvTasks, "Status", Resources.SG_SSTATUS, i++);
+            Stuff.UpdateColumn(dgvTasks, "colProgress", colProgress.HeaderText, i++, 100);
+            Stuff.UpdateColumn(dgvTasks, "Type", Resources.SG_STYPE, i++);
+            Stuff.UpdateColumn(dgvTasks, "AtmID", Resources.SG_ATM_ID, i++);
+            Stuff.UpdateColumn(dgvTasks, "AtmName", Resources.SG_OBJECT_NAME, i++);
+            Stuff.UpdateColumn(dgvTasks, "CameraName", Resources.SG_CAMERA, i++);
+            Stuff.UpdateColumn(dgvTasks, "CameraTime", Resources.SG_DATETIME, i++);
+            Stuff.UpdateColumn(dgvTasks, "Duration", Resources.SG_DURATION, i++);
+            Stuff.UpdateColumn(dgvTasks, "FramesCount", Resources.SG_FRAMES_CNT, i++);
+            Stuff.UpdateColumn(dgvTasks, "FramesDistance", Resources.SG_FRAMES_DISTANCE, i++);
+            Stuff.UpdateColumn(dgvTasks, "BytesReceived", Resources.SG_SIZE_RECEIVED, i++);
+            Stuff.UpdateColumn(dgvTasks, "BytesTotal", Resources.SG_SIZE_TOTAL, i++);
+            Stuff.UpdateColumn(dgvTasks, "DownloadSpeed", Resources.SG_SPEED, i++);
+            Stuff.UpdateColumn(dgvTasks, "ShouldStartAt", Resources.SG_TIME, i++);
+            Stuff.UpdateColumn(dgvTasks, "Description", Resources.SG_DESCRIPTION, i);
+            Stuff.FormatColumn(dgvTasks, "CameraTime", Stuff.DateTimeFormatStrict);
+            Stuff.FormatColumn(dgvTasks, "ShouldStartAt", Stuff.DatetimeFormat);
+            // После первой привязки колонки остаются настроенными, как в ObjectSelectForm
+            dgvTasks.AutoGenerateColumns = false;
+        }
+
+        /// <summary>
+        /// Задачи этого рабочего места за период архива из настроек (0 - за сегодня), свежие сверху
+        /// </summary>
+        private void refreshGrid()
+        {
+            var selected = selectedTask;
+            var from = DateTime.Today.AddDays(-AppSettings.Instance.ShowLastRecordsCount);
+            var clientId = AppSettings.Instance.ClientId;
+            var tasks = DbConnector.Instance.MonitorSstvContext.DlTasks;
+            // Задачи меняют рабочие потоки в своих контекстах: значения берутся из БД
+            tasks.MergeOption = MergeOption.OverwriteChanges;
+            dgvTasks.DataSource = tasks.Where(t => t.ClientID == clientId && t.CreatedAt >= from).OrderByDescending(t => t.CreatedAt).ToList();
+            foreach (DataGridViewRow row in dgvTasks.Rows)
+                row.Selected = selected != null && ((DlTasks)row.DataBoundItem).TaskID == selected.TaskID;
+        }
+
+        private DlTasks selectedTask
+        {
+            get { return dgvTasks.SelectedRows.Count > 0 ? dgvTasks.SelectedRows[0].DataBoundItem as DlTasks : null; }
+        }
+
+        private void dgvTasks_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            var name = dgvTasks.Columns[e.ColumnIndex].Name;
+            if (e.Value is int && (name == "Status" || name == "Type"))
+            {
+                e.Value = name == "Status" ? TaskStatusHelper.Instance.ToString((int)e.Value) : TaskTypeHelper.Instance.ToString((int)e.Value);
+                e.FormattingApplied = true;
+            }
+        }
+
+        #endregion
+
+        #region Задачи: создание, запуск, приостановка, результат
+
+        private void btnNewFrames_Click(object sender, EventArgs e)
+        {
+            var obj = ObjectSelectForm.GetObjectFromList(_lastObject);
+            if (obj == null)
+                return;
+            _lastObject = obj;
+            using (var form = new TaskFrames(obj.Terminal_id, false))
+            {
+                if (form.ShowDialog(this) != DialogResult.OK)
+                    return;
+                var task = form.DownloadTask;
+                DbConnector.Instance.MonitorSstvContext.DlTasks.AddObject(task);
+                DbConnector.Instance.MonitorSstvContext.SaveChanges();
+                Stuff.LogForReport(task.Type, task.AtmID, task.CameraTime,
+                    task.CameraTime.AddMilliseconds((double)task.FramesDistance.GetValueOrDefault() * task.FramesCount.GetValueOrDefault()), task.CameraName);
+            }
+            refreshGrid();
+        }
+
+        /// <summary>
+        /// Запускает ожидающие задачи, время которых пришло: по одному LoadWorker на задачу
+        /// </summary>
+        private void tmrTasks_Tick(object sender, EventArgs e)
+        {
+            var now = DateTime.Now;
+            var clientId = AppSettings.Instance.ClientId;
+            var due = DbConnector.Instance.MonitorSstvContext.DlTasks
+                .Where(t => t.ClientID == clientId && t.Status == (int)TaskStatus.Waiting && t.ShouldStartAt <= now).ToList();
+            foreach (var task in due.Where(t => !_workers.ContainsKey(t.TaskID)))
+            {
+                var worker = new LoadWorker(AppSettings.Instance.DestinationIpPoint, task.TaskID, task.Timeout);
+                worker.ProgressChanged += (s, a) => refreshGrid();
+                worker.RunWorkerCompleted += loadWorker_RunWorkerCompleted;
+                _workers.Add(task.TaskID, worker);
+                worker.RunWorkerAsync(new DownloadQuery
+                {
+                    Type = (DownloadQueryType)task.Type,
+                    NumbATM = task.AtmID.Trim(),
+                    CamId = task.CameraID,
+                    CameraNum = task.CameraNum,
+                    CameraTime = task.CameraTime,
+                    Length = task.Duration.GetValueOrDefault(),
+                    FramesCount = task.FramesCount.GetValueOrDefault(),
+                    FramesDistance = task.FramesDistance.GetValueOrDefault(),
+                    SecureCode = AppSettings.Instance.SecureCode
+                });
+            }
+        }
+
+        private void loadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            var worker = (LoadWorker)sender;
+            _workers.Remove(worker.TaskId);
+            worker.Dispose();
+            if (e.Error != null)
+                _log.Error("Task " + worker.TaskId + " failed", e.Error);
+            refreshGrid();
+            var task = DbConnector.Instance.MonitorSstvContext.DlTasks.First(t => t.TaskID == worker.TaskId);
+            if (task.Status == (int)TaskStatus.Done && task.OpenImmediately != 0)
+                openResult(task);
+        }
+
+        private void btnPause_Click(object sender, EventArgs e)
+        {
+            LoadWorker worker;
+            if (selectedTask != null && _workers.TryGetValue(selectedTask.TaskID, out worker))
+                worker.CancelAsync();
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            if (selectedTask != null && selectedTask.Status == (int)TaskStatus.Done)
+                openResult(selectedTask);
+        }
+
+        /// <summary>
+        /// Кадры - в JPEGViewer (первый кадр), видео - в проигрывателе Windows (файл .avi) либо в плеере Axxon (папка)
+        /// </summary>
+        private void openResult(DlTasks task)
+        {
+            var caption = String.Format("{0} {1} {2:" + Stuff.DatetimeFormat + "}", task.AtmID.Trim(), task.CameraName, task.CameraTime);
+            try
+            {
+                if (task.Type == (int)TaskType.Frames)
+                    Process.Start(AppSettings.Instance.JpegViewerPath,
+                        "\"" + Path.Combine(task.Path, DownloadTaskHelper.GetFramesFilenames(task).First()) + "\"");
+                else if (File.Exists(task.Path + DownloadTaskHelper.DEST_FILE_VIDEO_EXTENSION))
+                    Process.Start(AppSettings.Instance.WindowsMediaPlayerPath, "\"" + task.Path + DownloadTaskHelper.DEST_FILE_VIDEO_EXTENSION + "\"");
+                else
+                    Process.Start(String.Format(AppSettings.Instance.AxxonPlayerPath, AXXON_PLAYER_NAME), String.Format(AppSettings.Instance.AxxonPlayerArguments, task.Path));
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Can't open the result of task " + task.TaskID, ex);
+                MsgDlgForm.Instance.ShowError(String.Format(task.Type == (int)TaskType.Frames ? Resources.MES_CANT_OPEN_FRAMES : Resources.MES_CANT_OPEN_VIDEO, caption));
+            }
+        }
+
+        private const string AXXON_PLAYER_NAME = "AxxonPlayer.exe";
+
+        private void btnSettings_Click(object sender, EventArgs e)
+        {
+            using (var form = new AppConfigure())
+            {
+                if (form.ShowDialog(this) == DialogResult.OK)
+                    refreshGrid();
+            }
+        }
+
+        #endregion
+
+        #region Очередь запросов (XML) и поиск по журналу
+
+        private void tmrQuery_Tick(object sender, EventArgs e)
+        {
+            if (_queryWorker != null)
+                return;
+            var scan = new ScanWorker();
+            scan.RunWorkerCompleted += scanWorker_RunWorkerCompleted;
+            _queryWorker = scan;
+            scan.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Результат 0 - запрос принят: без титров (Titles = "0") - задача на видео, с титрами - поиск по журналу
+        /// </summary>
+        private void scanWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            _queryWorker = null;
+            var xml = ((ScanWorker)sender)._xmlSettings;
+            if (e.Error != null)
+                _log.Error("Can't scan the request queue", e.Error);
+            if (e.Error != null || (int)e.Result != 0)
+                return;
+            var atm = DbConnector.Instance.MonitorSstvContext.atm_list.First(a => a.Terminal_id == xml.objectId);
+            if (xml.titles == "0")
+            {
+                addVideoTask(xml, xml.dt, xml.cam);
+                finishQuery(xml, AppSettings.Instance.QueryPathOutSuccess);
+                return;
+            }
+            var search = new SearchWorker(AppSettings.Instance.DestinationIpPoint,
+                String.Format(Stuff.ANSWER_FILE_PATTERN, AppSettings.Instance.DownloadPath, AppSettings.Instance.SecureCode), AppSettings.Instance.ReceiveTimeout);
+            search._xmlSettings = (XmlSettings)xml.Clone();
+            search.SetXmlParams(atm.Name, atm.CamCnt);
+            search.RunWorkerCompleted += searchWorker_RunWorkerCompleted;
+            _queryWorker = search;
+            Stuff.LogEx(String.Format("{0} Search of \"{1}\" from {2} to {3}", xml.fileNameXml, xml.titles,
+                xml.dt.ToString(Stuff.XmlDatetimeFormat), xml.dtEnd.ToString(Stuff.XmlDatetimeFormat)));
+            search.RunWorkerAsync(new SearchRequest
+            {
+                NumbATM = xml.objectId, SecureCode = AppSettings.Instance.SecureCode, DateFrom = xml.dt, DateTo = xml.dtEnd, Text = xml.titles
+            });
+        }
+
+        /// <summary>
+        /// Найденные титры (строки файла ответа: время;объект;камера;текст) становятся задачами на видео с камеры Cam
+        /// (при Cam = 0 - с камеры титра); без находок задача с DateTimeBegin ставится только при OnlyWithTitles = 0
+        /// </summary>
+        private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            _queryWorker = null;
+            var search = (SearchWorker)sender;
+            var xml = search._xmlSettings;
+            search.Dispose();
+            if (e.Error != null || e.Cancelled || !(e.Result is DataResponse) || ((DataResponse)e.Result).RespCode != 0)
+            {
+                Stuff.LogEx(String.Format("{0} Search failed: {1}", xml.fileNameXml,
+                    e.Error != null ? e.Error.Message : e.Cancelled ? Resources.MES_SEARCH_CANCELLED
+                    : e.Result is DataResponse ? ResponseCodeHelper.DecodeResponseCode(((DataResponse)e.Result).RespCode) : e.Result), true);
+                finishQuery(xml, AppSettings.Instance.QueryPathOutFail);
+                return;
+            }
+            var found = File.ReadAllLines(search.ResultFileName).Select(l => l.Split(';')).Where(f => f.Length > 2).ToList();
+            File.Delete(search.ResultFileName);
+            Stuff.LogEx(String.Format("{0} Titles found: {1} ({2}, cameras: {3})", xml.fileNameXml, found.Count, search.ObjName, search.ObjCamCnt));
+            foreach (var f in found)
+            {
+                int cam;
+                int.TryParse(f[2], out cam);
+                addVideoTask(xml, DateTime.ParseExact(f[0], Stuff.VHostDatetimeFormat, CultureInfo.InvariantCulture), xml.cam != 0 ? xml.cam : cam);
+            }
+            if (!found.Any() && xml.onlyWithTitles == 0)
+                addVideoTask(xml, xml.dt, xml.cam);
+            Stuff.SaveInfoAboutTitle(xml.titles, _titles);
+            finishQuery(xml, AppSettings.Instance.QueryPathOutSuccess);
+        }
+
+        /// <summary>
+        /// Задача на видео длительностью Length (не более DurationMax) с камеры cam, начинается в DateTimeExecute
+        /// </summary>
+        private void addVideoTask(XmlSettings xml, DateTime cameraTime, int cam)
+        {
+            var atm = DbConnector.Instance.MonitorSstvContext.atm_list.First(a => a.Terminal_id == xml.objectId);
+            var cameras = Stuff.GetObjectCameraList(xml.objectId).ToList();
+            var camera = cam > 0 && cam <= cameras.Count ? cameras[cam - 1] : String.Empty;
+            int cameraId;
+            int.TryParse(Stuff.ReverseStringFormat(Stuff.CAMERA_NUMBER_CAPTION, camera).LastOrDefault(), out cameraId);
+            var task = new DlTasks
+            {
+                TaskID = Guid.NewGuid(),
+                ClientID = AppSettings.Instance.ClientId,
+                AtmID = xml.objectId,
+                AtmName = atm.Name,
+                Type = (int)TaskType.Video,
+                Status = (int)TaskStatus.Waiting,
+                CreatedAt = DateTime.Now,
+                ShouldStartAt = xml.dtExec,
+                CameraNum = cam,
+                CameraID = cameraId,
+                CameraName = camera,
+                CameraTime = cameraTime,
+                Path = String.Empty,
+                OpenImmediately = 0,
+                Timeout = AppSettings.Instance.ReceiveTimeout,
+                Duration = Math.Min(xml.length, AppSettings.Instance.DurationMax)
+            };
+            DbConnector.Instance.MonitorSstvContext.DlTasks.AddObject(task);
+            DbConnector.Instance.MonitorSstvContext.SaveChanges();
+            Stuff.LogEx(String.Format("{0} Task {1}: camera {2}, {3}, {4} s, start at {5}", xml.fileNameXml, task.TaskID, cam,
+                cameraTime.ToString(Stuff.XmlDatetimeFormat), task.Duration, xml.dtExec.ToString(Stuff.XmlDatetimeFormat)));
+            refreshGrid();
+        }
+
+        private void finishQuery(XmlSettings xml, string folder)
+        {
+            Stuff.FileMove(xml.fileNameXml, AppSettings.Instance.QueryPathInWork, folder);
+            Stuff.LogEx(String.Format("{0} Status: {1}", xml.fileNameXml, folder == AppSettings.Instance.QueryPathOutSuccess ? "Success" : "Fail"),
+                folder != AppSettings.Instance.QueryPathOutSuccess);
+        }
+
+        #endregion
+
+        private void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // Выход: все задачи останавливаются без ожидания ответа
+            foreach (var worker in _workers.Values)
+                worker.Abort();
         }
 
         private void FrmMain_FormClosed(object sender, FormClosedEventArgs e)
