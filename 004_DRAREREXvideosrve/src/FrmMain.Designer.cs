@@ -27,7 +27,6 @@ namespace DRAREREX.videosrv_e
             this.btnSettings = new System.Windows.Forms.ToolStripButton();
             this.dgvTasks = new System.Windows.Forms.DataGridView();
             this.colProgress = new DRAREREX.videosrv_e.DataGridViewProgressColumn();
-            this.tmrConnect = new System.Windows.Forms.Timer(this.components);
             this.tmrTasks = new System.Windows.Forms.Timer(this.components);
             this.tmrQuery = new System.Windows.Forms.Timer(this.components);
             this.statusStrip.SuspendLayout();
@@ -115,11 +114,6 @@ namespace DRAREREX.videosrv_e
             this.colProgress.Name = "colProgress";
             this.colProgress.ReadOnly = true;
             // 
-            // tmrConnect
-            // 
-            this.tmrConnect.Interval = 100;
-            this.tmrConnect.Tick += new System.EventHandler(this.tmrConnect_Tick);
-            // 
             // tmrTasks
             // 
             this.tmrTasks.Interval = 1000;
@@ -160,7 +154,6 @@ namespace DRAREREX.videosrv_e
         private System.Windows.Forms.ToolStripButton btnSettings;
         private System.Windows.Forms.DataGridView dgvTasks;
         private DataGridViewProgressColumn colProgress;
-        private System.Windows.Forms.Timer tmrConnect;
         private System.Windows.Forms.Timer tmrTasks;
         private System.Windows.Forms.Timer tmrQuery;
     }

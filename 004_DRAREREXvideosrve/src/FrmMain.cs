@@ -34,19 +34,26 @@ namespace DRAREREX.videosrv_e
 
         private void FrmMain_Shown(object sender, EventArgs e)
         {
-            // Соединение начинается после показа окна, чтобы окно успело отрисоваться
-            tmrConnect.Start();
+            // Соединение начинается после показа окна
+            BeginInvoke(new MethodInvoker(connect));
         }
 
-        private void tmrConnect_Tick(object sender, EventArgs e)
+        private void connect()
         {
-            tmrConnect.Stop();
-            // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
-            _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
-            refreshGrid();
-            initGrid();
-            tmrTasks.Start();
-            tmrQuery.Enabled = AppSettings.Instance.QueryEnable;
+            try
+            {
+                // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
+                _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
+                refreshGrid();
+                initGrid();
+                tmrTasks.Start();
+                tmrQuery.Enabled = AppSettings.Instance.QueryEnable;
+            }
+            catch (Exception ex)
+            {
+                // Ошибка идёт в обработчик Program, как ошибки окна (Mono не передаёт ему ошибки BeginInvoke)
+                Application.OnThreadException(ex);
+            }
         }
 
         /// <summary>
