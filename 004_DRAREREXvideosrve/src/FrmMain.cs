@@ -45,7 +45,6 @@ namespace DRAREREX.videosrv_e
                 // Первое обращение ждёт соединения с обеими БД и создаёт запись DlClients этого места
                 _log.InfoFormat("Client {0} is ready", AppSettings.Instance.ClientId);
                 refreshGrid();
-                initGrid();
                 tmrTasks.Start();
                 tmrQuery.Enabled = AppSettings.Instance.QueryEnable;
             }
@@ -94,8 +93,6 @@ namespace DRAREREX.videosrv_e
             Stuff.UpdateColumn(dgvTasks, "Description", Resources.SG_DESCRIPTION, i);
             Stuff.FormatColumn(dgvTasks, "CameraTime", Stuff.DateTimeFormatStrict);
             Stuff.FormatColumn(dgvTasks, "ShouldStartAt", Stuff.DatetimeFormat);
-            // После первой привязки колонки остаются настроенными, как в ObjectSelectForm
-            dgvTasks.AutoGenerateColumns = false;
         }
 
         /// <summary>
@@ -110,6 +107,8 @@ namespace DRAREREX.videosrv_e
             // Задачи меняют рабочие потоки в своих контекстах: значения берутся из БД
             tasks.MergeOption = MergeOption.OverwriteChanges;
             dgvTasks.DataSource = tasks.Where(t => t.ClientID == clientId && t.CreatedAt >= from).OrderByDescending(t => t.CreatedAt).ToList();
+            // Колонки создаются заново при каждой привязке (так их создаёт Mono)
+            initGrid();
             foreach (DataGridViewRow row in dgvTasks.Rows)
                 row.Selected = selected != null && ((DlTasks)row.DataBoundItem).TaskID == selected.TaskID;
         }
@@ -163,7 +162,21 @@ namespace DRAREREX.videosrv_e
                 .Where(t => t.ClientID == clientId && t.Status == (int)TaskStatus.Waiting && t.ShouldStartAt <= now).ToList();
             foreach (var task in due.Where(t => !_workers.ContainsKey(t.TaskID)))
             {
-                var worker = new LoadWorker(AppSettings.Instance.DestinationIpPoint, task.TaskID, task.Timeout);
+                LoadWorker worker;
+                try
+                {
+                    worker = new LoadWorker(AppSettings.Instance.DestinationIpPoint, task.TaskID, task.Timeout);
+                }
+                catch (VideosrvLinkException ex)
+                {
+                    // Нет связи с VIDEOSRV: задача не запускается, причина видна в таблице
+                    _log.Error("Can't start task " + task.TaskID, ex);
+                    task.Status = (int)TaskStatus.NetworkError;
+                    task.Description = ex.Message;
+                    DbConnector.Instance.MonitorSstvContext.SaveChanges();
+                    refreshGrid();
+                    continue;
+                }
                 worker.ProgressChanged += (s, a) => refreshGrid();
                 worker.RunWorkerCompleted += loadWorker_RunWorkerCompleted;
                 _workers.Add(task.TaskID, worker);

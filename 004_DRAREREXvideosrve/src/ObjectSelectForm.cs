@@ -40,6 +40,8 @@ namespace DRAREREX.videosrv_e {
 
 
         private void initInterface() {
+            // Mono binds a grid again when its window is created, dropping the columns generated here
+            var gridHandle = dgvObjectList.Handle;
             refreshGrid(DEFAULT_SORT_FIELD);
             initGrid();
             var symbolIndex = rtbLegend.Text.Length;

@@ -1,0 +1,240 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows.Forms;
+using DRAREREX.LocalizationForm;
+using DRAREREX.videosrv_e;
+using EntityModelCodeGenerator;
+using Xunit;
+
+namespace DRAREREX.Tests
+{
+    /// <summary>
+    /// videosrv_e's main window in this process (on the Xvfb display), driven as a user would: its buttons
+    /// clicked, the dialogs it opens answered in code; the run and the video server stand-in are VideosrvRun's.
+    /// </summary>
+    public class MainWindowTests : IDisposable
+    {
+        private readonly VideosrvRun _run = VideosrvRun.Shared.Value;
+        private readonly FrmMain _window;
+        private readonly Thread _ui;
+        private static Guid ClientId => (Guid)Setting("AppSettings", "ClientId");
+        private static MonitorSSTVEntities Context => (MonitorSSTVEntities)Setting("DbConnector", "MonitorSstvContext");
+
+        /// <summary>A property of videosrv_e's AppSettings or DbConnector (their Instance; this thread's context).</summary>
+        private static object Setting(string type, string property)
+        {
+            var t = VideosrvRun.App.GetType("DRAREREX.videosrv_e." + type);
+            const BindingFlags flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            return t.GetProperty(property, flags).GetValue(t.GetProperty("Instance", flags).GetValue(null));
+        }
+        private string Query => Path.Combine(_run.Run.Root, "query");
+        private string ViewerLog => Path.Combine(_run.Run.Root, "viewer.log");
+
+        public MainWindowTests()
+        {
+            // Program.LocHelper as Program sets it, on the localization folder of the run
+            var loc = (UILocalizer)FormatterServices.GetUninitializedObject(typeof(UILocalizer));
+            typeof(UILocalizer).GetField("_resourceAssembly", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(loc, Assembly.LoadFrom(Path.Combine(_run.Run.Root, "intellect", "Languages", "ru", "videosrv_e.resources.dll")));
+            VideosrvRun.App.GetType("DRAREREX.videosrv_e.Program").GetField("LocHelper").SetValue(null, loc);
+            // the JPEG viewer at the registry's path: writes down what it is asked to open
+            File.WriteAllText(Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe"), "#!/bin/sh\necho \"$@\" >> '" + ViewerLog + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe")).WaitForExit();
+            var shown = new ManualResetEventSlim();
+            FrmMain window = null;
+            _ui = new Thread(() => { window = new FrmMain(); window.Shown += (s, e) => shown.Set(); Application.Run(window); });
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.Start();
+            Assert.True(shown.Wait(30000));
+            _window = window;
+            Until(() => Grid.DataSource != null);
+        }
+
+        public void Dispose()
+        {
+            if (_ui.IsAlive)
+                Do(() => _window.Close());
+            _ui.Join(30000);
+        }
+
+        private object Do(Func<object> f) => _window.Invoke(f);
+        private void Do(Action a) => _window.Invoke(a);
+        private static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); ; t = t.BaseType)
+            {
+                var field = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (field != null)
+                    return (T)field.GetValue(o);
+            }
+        }
+        private DataGridView Grid => Field<DataGridView>(_window, "dgvTasks");
+
+        /// <summary>A button of the window, clicked from its message loop (a dialog it opens does not block the test).</summary>
+        private void Click(string button) => _window.BeginInvoke(new Action(() => Field<ToolStripButton>(_window, button).PerformClick()));
+
+        private static void Until(Func<bool> condition, int seconds = 60)
+        {
+            for (var sw = Stopwatch.StartNew(); !condition(); Thread.Sleep(100))
+                Assert.True(sw.Elapsed.TotalSeconds < seconds, "timed out");
+        }
+
+        private T Dialog<T>() where T : Form
+        {
+            T form = null;
+            Until(() => (form = (T)Do(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible))) != null);
+            return form;
+        }
+
+        private static DlTasks Task(Func<DlTasks, bool> which)
+        {
+            var context = Context;
+            context.DlTasks.MergeOption = System.Data.Objects.MergeOption.OverwriteChanges;
+            return context.DlTasks.Where(t => t.ClientID == ClientId).ToList().FirstOrDefault(which);
+        }
+
+        private static void AddObject(string id, int cameras)
+        {
+            var context = Context;
+            if (context.atm_list.Any(a => a.Terminal_id == id))
+                return;
+            context.atm_list.AddObject(new atm_list { ac_id = Math.Abs(id.GetHashCode()), Name = "Object " + id, Terminal_id = id, VerSoft = 400, CamCnt = cameras, camid11 = 5, camid12 = 6 });
+            context.SaveChanges();
+        }
+
+        private DlTasks AddWaitingFramesTask(string atm, int frames, DateTime created)
+        {
+            var task = new DlTasks
+            {
+                TaskID = Guid.NewGuid(), ClientID = ClientId, AtmID = atm, Type = (int)TaskType.Frames, Status = (int)TaskStatus.Waiting,
+                CreatedAt = created, ShouldStartAt = DateTime.Now, CameraNum = 1, CameraID = 5, CameraTime = DateTime.Today.AddDays(-1).AddHours(13),
+                Path = "", Timeout = 30, FramesCount = frames, FramesDistance = 200
+            };
+            Context.DlTasks.AddObject(task);
+            Context.SaveChanges();
+            return task;
+        }
+
+        [Fact]
+        public void NewFramesTaskIsStoredReportedRunToDoneAndItsFramesOpened()
+        {
+            AddObject("ATM21", 1);
+            var time = DateTime.Today.AddDays(-1).Add(new TimeSpan(9, 30, 15));
+            Click("btnNewFrames");
+            var select = Dialog<ObjectSelectForm>();
+            Do(() =>
+            {
+                var grid = Field<DataGridView>(select, "dgvObjectList");
+                grid.Rows.Cast<DataGridViewRow>().Single(r => ((atm_list)r.DataBoundItem).Terminal_id == "ATM21").Selected = true;
+                select.DialogResult = DialogResult.OK;
+            });
+            var frames = Dialog<TaskFrames>();
+            Do(() =>
+            {
+                frames.dpDateFrom.Value = time;
+                Field<ComboBox>(frames, "cbCount").Text = "3";
+                Field<Control>(frames, "cbDistance").Text = "500";
+                Field<Button>(frames, "btnCreate").PerformClick();
+            });
+            DlTasks task = null;
+            Until(() => (task = Task(t => t.AtmID == "ATM21")) != null && task.Status == (int)TaskStatus.Done);
+            Assert.Equal(new int?[] { 3, 500 }, new[] { task.FramesCount, task.FramesDistance });
+            Assert.Equal(time, task.CameraTime);
+            Assert.Equal(100, task.Progress);
+            Assert.Contains(Context.operator_actions_info.ToList(), a => a.ObjID == "ATM21" && a.DateBegin == time);
+            // the grid shows it, status in words; the viewer was given the first frame
+            Until(() => (string)Do(() => Grid.Rows.Cast<DataGridViewRow>().Where(r => ((DlTasks)r.DataBoundItem).AtmID == "ATM21")
+                .Select(r => r.Cells["Status"].FormattedValue).FirstOrDefault()) == VideosrvRun.Resource("UI_STATUS_STOPPED"));
+            Until(() => File.Exists(ViewerLog));
+            Assert.Contains(DownloadTaskHelper.GetFramesFilenames(task).First(), File.ReadAllText(ViewerLog));
+        }
+
+        [Fact]
+        public void PauseStopsTheSelectedTaskAndClosingAbortsTheOthers()
+        {
+            AddObject("ATM22", 1);
+            var paused = AddWaitingFramesTask("ATM22", 1000, DateTime.Now);
+            var aborted = AddWaitingFramesTask("ATM22", 1000, DateTime.Now.AddSeconds(-1));
+            Until(() => Task(t => t.TaskID == aborted.TaskID).Status == (int)TaskStatus.Downloading && Task(t => t.TaskID == paused.TaskID).Status == (int)TaskStatus.Downloading);
+            Do(() => { foreach (DataGridViewRow r in Grid.Rows) r.Selected = ((DlTasks)r.DataBoundItem).TaskID == paused.TaskID; });
+            Click("btnPause");
+            Until(() => Task(t => t.TaskID == paused.TaskID).Status == (int)TaskStatus.Paused);
+            Assert.Equal((int)TaskStatus.Downloading, Task(t => t.TaskID == aborted.TaskID).Status);
+            Do(() => _window.Close());
+            Until(() => Task(t => t.TaskID == aborted.TaskID).Status == (int)TaskStatus.Paused);
+        }
+
+        [Fact]
+        public void SettingsChangeTheArchivePeriodOfTheGrid()
+        {
+            AddObject("ATM23", 1);
+            var old = AddWaitingFramesTask("ATM23", 1, DateTime.Today.AddDays(-5));
+            Func<bool> shown = () => (bool)Do(() => Grid.Rows.Cast<DataGridViewRow>().Any(r => ((DlTasks)r.DataBoundItem).TaskID == old.TaskID));
+            foreach (var days in new[] { "7", "3" })
+            {
+                Click("btnSettings");
+                var settings = Dialog<AppConfigure>();
+                Do(() => { Field<ComboBox>(settings, "cbArchTasksPeriod").Text = days; Field<Button>(settings, "btnSave").PerformClick(); });
+                Until(() => !(bool)Do(() => settings.Visible));
+                Assert.Equal(days == "7", shown());
+            }
+        }
+
+        [Fact]
+        public void OpeningAResultThatFailsShowsTheCantOpenText()
+        {
+            AddObject("ATM24", 1);
+            var task = AddWaitingFramesTask("ATM24", 1, DateTime.Now);
+            Until(() => Task(t => t.TaskID == task.TaskID).Status == (int)TaskStatus.Done);
+            File.Delete(Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe"));
+            Do(() => { foreach (DataGridViewRow r in Grid.Rows) r.Selected = ((DlTasks)r.DataBoundItem).TaskID == task.TaskID; });
+            Click("btnOpen");
+            var message = Dialog<DRAREREX.VideosrvLibrary.MsgDlgForm>();
+            var text = (string)Do(() => string.Join("\n", message.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).Select(c => c.Text)));
+            Do(() => message.Close());
+            Assert.Contains(VideosrvRun.Resource("MES_CANT_OPEN_FRAMES").Split('{')[0], text);
+        }
+
+        private string Request(string name, string titles, int cam, string begin, string end = null, string execute = "01-01-2100 00:00:00", string id = "ATM25", int length = 30)
+        {
+            string file = Path.Combine(Query, "In", name + ".xml");
+            File.WriteAllText(file + ".part", "<Settings><ID>" + id + "</ID><Titles>" + titles + "</Titles><Length>" + length + "</Length><Cam>" + cam
+                + "</Cam><OnlyWithTitles>1</OnlyWithTitles><DownloadSpeed>0</DownloadSpeed><DateTimeBegin>" + begin + "</DateTimeBegin>"
+                + (end == null ? "" : "<DateTimeEnd>" + end + "</DateTimeEnd>") + "<DateTimeExecute>" + execute + "</DateTimeExecute></Settings>");
+            File.Move(file + ".part", file);
+            return name + ".xml";
+        }
+
+        private void Moved(string file, string folder) => Until(() => File.Exists(Path.Combine(Query, folder, file)));
+
+        [Fact]
+        public void QueueRequestsBecomeVideoTasksAndTheirFilesMove()
+        {
+            AddObject("ATM25", 2);
+            var day = DateTime.Today.AddDays(-3);
+            Moved(Request("plain", "0", 2, day.AddHours(8).ToString("dd-MM-yyyy HH:mm:ss"), length: 9999), "OutSuccess");
+            var task = Task(t => t.AtmID == "ATM25" && t.CameraTime == day.AddHours(8));
+            Assert.Equal(new object[] { (int)TaskType.Video, (int)TaskStatus.Waiting, 120, 2, 6, new DateTime(2100, 1, 1) },
+                new object[] { task.Type, task.Status, task.Duration, task.CameraNum, task.CameraID, task.ShouldStartAt });
+
+            File.WriteAllLines(_run.Journal, new[]
+            {
+                day.AddHours(10).ToString(Stuff.VHostDatetimeFormat) + ";ATM25;1;Card retained",
+                day.AddHours(11).ToString(Stuff.VHostDatetimeFormat) + ";ATM25;2;Card retained",
+                day.AddHours(12).ToString(Stuff.VHostDatetimeFormat) + ";ATM25;1;Cash taken",
+            });
+            Moved(Request("titles", "retained", 0, day.ToString("dd-MM-yyyy HH:mm:ss"), day.AddHours(23).ToString("dd-MM-yyyy HH:mm:ss")), "OutSuccess");
+            Assert.Equal(new[] { "10:1", "11:2" }, new[] { 10, 11, 12 }.Select(h => Task(t => t.AtmID == "ATM25" && t.CameraTime == day.AddHours(h)))
+                .Where(t => t != null).Select(t => t.CameraTime.Hour + ":" + t.CameraNum));
+            Assert.Contains(Context.lookup_info.ToList(), l => l.Info == "retained");
+
+            Moved(Request("faulty", "0", 99, day.ToString("dd-MM-yyyy HH:mm:ss")), "OutError");
+            Assert.Contains("faulty.xml The parameter \"Cam\" is incorrect (99)", File.ReadAllText(Path.Combine(Query, "In", "query_" + DateTime.Now.Month + ".log")));
+        }
+    }
+}
