@@ -166,6 +166,7 @@ namespace DRAREREX.Tests
             Until(() => Task(t => t.TaskID == paused.TaskID).Status == (int)TaskStatus.Paused);
             Assert.Equal((int)TaskStatus.Downloading, Task(t => t.TaskID == aborted.TaskID).Status);
             Do(() => _window.Close());
+            _ui.Join(30000);
             Until(() => Task(t => t.TaskID == aborted.TaskID).Status == (int)TaskStatus.Paused);
         }
 
@@ -210,7 +211,7 @@ namespace DRAREREX.Tests
             return name + ".xml";
         }
 
-        private void Moved(string file, string folder) => Until(() => File.Exists(Path.Combine(Query, folder, file)));
+        private void Moved(string file, string folder) { try { Until(() => File.Exists(Path.Combine(Query, folder, file))); } catch { Console.WriteLine("DBG " + string.Join(" ", Directory.GetFiles(Query, "*", SearchOption.AllDirectories))); foreach (var f in Directory.GetFiles(Query, "*.log", SearchOption.AllDirectories)) Console.WriteLine(File.ReadAllText(f)); throw; } }
 
         [Fact]
         public void QueueRequestsBecomeVideoTasksAndTheirFilesMove()
