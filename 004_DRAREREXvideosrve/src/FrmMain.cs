@@ -109,8 +109,10 @@ namespace DRAREREX.videosrv_e
             dgvTasks.DataSource = tasks.Where(t => t.ClientID == clientId && t.CreatedAt >= from).OrderByDescending(t => t.CreatedAt).ToList();
             // Колонки создаются заново при каждой привязке (так их создаёт Mono)
             initGrid();
-            foreach (DataGridViewRow row in dgvTasks.Rows)
-                row.Selected = selected != null && ((DlTasks)row.DataBoundItem).TaskID == selected.TaskID;
+            // Выделенная задача остаётся выделенной (текущая строка нужна ячейкам прогресса)
+            var current = dgvTasks.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => selected != null && ((DlTasks)r.DataBoundItem).TaskID == selected.TaskID);
+            if (current != null || dgvTasks.Rows.Count > 0)
+                dgvTasks.CurrentCell = (current ?? dgvTasks.Rows[0]).Cells["Status"];
         }
 
         private DlTasks selectedTask

@@ -17,26 +17,34 @@ namespace DRAREREX.Tests
     /// videosrv_e's main window in this process (on the Xvfb display), driven as a user would: its buttons
     /// clicked, the dialogs it opens answered in code; the run and the video server stand-in are VideosrvRun's.
     /// </summary>
+    [Collection("videosrv_e in this process")]
     public class MainWindowTests : IDisposable
     {
-        private readonly VideosrvRun _run = VideosrvRun.Shared.Value;
+        private readonly VideosrvRun _run;
         private readonly FrmMain _window;
-        private readonly Thread _ui;
-        private static Guid ClientId => (Guid)Setting("AppSettings", "ClientId");
-        private static MonitorSSTVEntities Context => (MonitorSSTVEntities)Setting("DbConnector", "MonitorSstvContext");
 
-        /// <summary>A property of videosrv_e's AppSettings or DbConnector (their Instance; this thread's context).</summary>
-        private static object Setting(string type, string property)
+        /// <summary>
+        /// One thread with a message loop for all windows of the tests (Mono's WinForms posts a worker's
+        /// events to the first such thread of the process)
+        /// </summary>
+        private static readonly Lazy<Control> Ui = new Lazy<Control>(() =>
         {
-            var t = VideosrvRun.App.GetType("DRAREREX.videosrv_e." + type);
-            const BindingFlags flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            return t.GetProperty(property, flags).GetValue(t.GetProperty("Instance", flags).GetValue(null));
-        }
+            Control control = null;
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() => { control = new Control(); control.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+            return control;
+        });
+        private static Guid ClientId => (Guid)VideosrvRun.Get("AppSettings", "ClientId");
+        private static MonitorSSTVEntities Context => VideosrvRun.Context;
         private string Query => Path.Combine(_run.Run.Root, "query");
         private string ViewerLog => Path.Combine(_run.Run.Root, "viewer.log");
 
-        public MainWindowTests()
+        public MainWindowTests(VideosrvRun run)
         {
+            _run = run;
             // Program.LocHelper as Program sets it, on the localization folder of the run
             var loc = (UILocalizer)FormatterServices.GetUninitializedObject(typeof(UILocalizer));
             typeof(UILocalizer).GetField("_resourceAssembly", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -45,22 +53,22 @@ namespace DRAREREX.Tests
             // the JPEG viewer at the registry's path: writes down what it is asked to open
             File.WriteAllText(Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe"), "#!/bin/sh\necho \"$@\" >> '" + ViewerLog + "'\n");
             Process.Start("chmod", "+x " + Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe")).WaitForExit();
-            var shown = new ManualResetEventSlim();
-            FrmMain window = null;
-            _ui = new Thread(() => { window = new FrmMain(); window.Shown += (s, e) => shown.Set(); Application.Run(window); });
-            _ui.SetApartmentState(ApartmentState.STA);
-            _ui.Start();
-            Assert.True(shown.Wait(30000));
-            _window = window;
+            _window = (FrmMain)Ui.Value.Invoke(new Func<FrmMain>(() => { var window = new FrmMain(); window.Show(); return window; }));
             Until(() => Grid.DataSource != null);
         }
 
         public void Dispose()
         {
-            if (_ui.IsAlive)
-                Do(() => _window.Close());
-            _ui.Join(30000);
+            if (!_window.IsDisposed)
+                Close();
         }
+
+        /// <summary>Closes the window as the user does, but without its Application.Exit (the tests' message loop goes on).</summary>
+        private void Close() => Do(() =>
+        {
+            _window.FormClosed -= (FormClosedEventHandler)Delegate.CreateDelegate(typeof(FormClosedEventHandler), _window, "FrmMain_FormClosed");
+            _window.Close();
+        });
 
         private object Do(Func<object> f) => _window.Invoke(f);
         private void Do(Action a) => _window.Invoke(a);
@@ -165,8 +173,7 @@ namespace DRAREREX.Tests
             Click("btnPause");
             Until(() => Task(t => t.TaskID == paused.TaskID).Status == (int)TaskStatus.Paused);
             Assert.Equal((int)TaskStatus.Downloading, Task(t => t.TaskID == aborted.TaskID).Status);
-            Do(() => _window.Close());
-            _ui.Join(30000);
+            Close();
             Until(() => Task(t => t.TaskID == aborted.TaskID).Status == (int)TaskStatus.Paused);
         }
 
@@ -181,8 +188,7 @@ namespace DRAREREX.Tests
                 Click("btnSettings");
                 var settings = Dialog<AppConfigure>();
                 Do(() => { Field<ComboBox>(settings, "cbArchTasksPeriod").Text = days; Field<Button>(settings, "btnSave").PerformClick(); });
-                Until(() => !(bool)Do(() => settings.Visible));
-                Assert.Equal(days == "7", shown());
+                Until(() => shown() == (days == "7"));
             }
         }
 
@@ -211,7 +217,7 @@ namespace DRAREREX.Tests
             return name + ".xml";
         }
 
-        private void Moved(string file, string folder) { try { Until(() => File.Exists(Path.Combine(Query, folder, file))); } catch { Console.WriteLine("DBG " + string.Join(" ", Directory.GetFiles(Query, "*", SearchOption.AllDirectories))); foreach (var f in Directory.GetFiles(Query, "*.log", SearchOption.AllDirectories)) Console.WriteLine(File.ReadAllText(f)); throw; } }
+        private void Moved(string file, string folder) => Until(() => File.Exists(Path.Combine(Query, folder, file)));
 
         [Fact]
         public void QueueRequestsBecomeVideoTasksAndTheirFilesMove()
