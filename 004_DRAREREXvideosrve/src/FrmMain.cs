@@ -106,7 +106,15 @@ namespace DRAREREX.videosrv_e
             var tasks = DbConnector.Instance.MonitorSstvContext.DlTasks;
             // Задачи меняют рабочие потоки в своих контекстах: значения берутся из БД
             tasks.MergeOption = MergeOption.OverwriteChanges;
-            dgvTasks.DataSource = tasks.Where(t => t.ClientID == clientId && t.CreatedAt >= from).OrderByDescending(t => t.CreatedAt).ToList();
+            var list = tasks.Where(t => t.ClientID == clientId && t.CreatedAt >= from).OrderByDescending(t => t.CreatedAt).ToList();
+            // Те же задачи: их значения уже обновлены запросом, таблица только перерисовывается (выделение остаётся)
+            var bound = dgvTasks.DataSource as List<DlTasks>;
+            if (bound != null && bound.SequenceEqual(list))
+            {
+                dgvTasks.Invalidate();
+                return;
+            }
+            dgvTasks.DataSource = list;
             // Колонки создаются заново при каждой привязке (так их создаёт Mono)
             initGrid();
             // Выделенная задача остаётся выделенной (текущая строка нужна ячейкам прогресса)

@@ -51,7 +51,7 @@ namespace DRAREREX.Tests
                 .SetValue(loc, Assembly.LoadFrom(Path.Combine(_run.Run.Root, "intellect", "Languages", "ru", "videosrv_e.resources.dll")));
             VideosrvRun.App.GetType("DRAREREX.videosrv_e.Program").GetField("LocHelper").SetValue(null, loc);
             // the JPEG viewer at the registry's path: writes down what it is asked to open
-            File.WriteAllText(Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe"), "#!/bin/sh\necho \"$@\" >> '" + ViewerLog + "'\n");
+            File.WriteAllText(Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe"), "#!/bin/sh\nprintf '%s\\n' \"$@\" >> '" + ViewerLog + "'\n");
             Process.Start("chmod", "+x " + Path.Combine(_run.Run.Root, "vhost", "SYSTEM", "JPEGViewer.exe")).WaitForExit();
             _window = (FrmMain)Ui.Value.Invoke(new Func<FrmMain>(() => { var window = new FrmMain(); window.Show(); return window; }));
             Until(() => Grid.DataSource != null);
