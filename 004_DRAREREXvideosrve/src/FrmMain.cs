@@ -119,7 +119,7 @@ namespace DRAREREX.videosrv_e
             initGrid();
             // Выделенная задача остаётся выделенной (текущая строка нужна ячейкам прогресса)
             var current = dgvTasks.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => selected != null && ((DlTasks)r.DataBoundItem).TaskID == selected.TaskID);
-            if (current != null || dgvTasks.Rows.Count > 0)
+            if (dgvTasks.Rows.Count > 0)
                 dgvTasks.CurrentCell = (current ?? dgvTasks.Rows[0]).Cells["Status"];
         }
 
