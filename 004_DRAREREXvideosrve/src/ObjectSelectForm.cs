@@ -26,22 +26,17 @@ namespace DRAREREX.videosrv_e {
         public ObjectSelectForm() {
             InitializeComponent();
             Program.LocHelper.Localize(this);
-
-            initInterface();
         }
 
         public ObjectSelectForm(atm_list selectedObject) {
             InitializeComponent();
             Program.LocHelper.Localize(this);
 
-            initInterface();
             _selectedObject = selectedObject;
         }
 
 
         private void initInterface() {
-            // Mono binds a grid again when its window is created, dropping the columns generated here
-            var gridHandle = dgvObjectList.Handle;
             refreshGrid(DEFAULT_SORT_FIELD);
             initGrid();
             var symbolIndex = rtbLegend.Text.Length;
@@ -155,12 +150,15 @@ namespace DRAREREX.videosrv_e {
         }
 
         private void ObjectSelectForm_Load(object sender, EventArgs e) {
+            // Привязка после создания окна: Mono при создании окна таблицы привязывает её заново и теряет столбцы
+            initInterface();
             // Selection is applied on Load, after the constructor has stored the object.
             if (_selectedObject != null) {
                 selectObject(_selectedObject.Terminal_id);
             }
             // Sizes the form to the visible columns plus margins.
-            Width = dgvObjectList.Columns.GetColumnsWidth(DataGridViewElementStates.Visible) + GRID_HORIZONTAL_MARGINS;
+            // (сумма по столбцам: GetColumnsWidth в Mono всегда 0)
+            Width = dgvObjectList.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Sum(c => c.Width) + GRID_HORIZONTAL_MARGINS;
             tbLookUp.Width = groupBoxLookUp.Width - 25;
         }
 
