@@ -73,7 +73,10 @@ namespace DRAREREX.Tests
                 return false;
             });
             using (var run = new ProgramRun())
-                Assert.Equal(101, run.Run(Exe, "data").ExitCode);
+            {
+                var result = run.Run(Exe, "data");
+                Assert.True(result.ExitCode == 101, result.ExitCode + ": " + result.Err);
+            }
             Assert.True(await answered);
         }
 
