@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
-using System.Xml.Linq;
 using Xunit;
 
 namespace DRAREREX.Tests
@@ -15,20 +13,8 @@ namespace DRAREREX.Tests
     public class ArmSelectorTests
     {
         const string Env = @"SOFTWARE\BraviZa\Environment", Service = @"SOFTWARE\BraviZa\VHOST\VHostService";
-        static readonly string MonConnect = Encrypt("Provider=SQLOLEDB;Data Source=127.0.0.1;Initial Catalog=MonitorSSTV");
+        static readonly string MonConnect = ProgramRun.Encrypt("Provider=SQLOLEDB;Data Source=127.0.0.1;Initial Catalog=MonitorSSTV");
         const string MainCs = "Provider=SQLOLEDB;Data Source=127.0.0.1;Initial Catalog=Main";
-
-        [DllImport("cryptpwd", EntryPoint = "encrypts")]
-        static extern int encrypts([MarshalAs(UnmanagedType.BStr)] ref string src);
-        static string Encrypt(string value) { encrypts(ref value); return value; }
-
-        static void Seed(ProgramRun run, string keyPath, params string[] nameValues)
-        {
-            string dir = Path.Combine(run.Registry, "LocalMachine", keyPath.Replace('\\', '/').ToLowerInvariant());
-            Directory.CreateDirectory(dir);
-            new XElement("values", Enumerable.Range(0, nameValues.Length / 2).Select(i => new XElement("value",
-                new XAttribute("name", nameValues[2 * i]), new XAttribute("type", "string"), nameValues[2 * i + 1]))).Save(Path.Combine(dir, "values.xml"));
-        }
 
         /// <summary>An installed base software: service keys, connection strings, idb.exe (logs its arguments), language folder.</summary>
         static ProgramRun Installed()
@@ -38,10 +24,10 @@ namespace DRAREREX.Tests
             Directory.CreateDirectory(Path.Combine(install, "Languages", "en"));
             File.WriteAllText(Path.Combine(install, "idb.exe"), "#!/bin/sh\necho \"$@\" >> \"$(dirname \"$0\")/idb.log\"\n");
             Process("chmod", "+x \"" + Path.Combine(install, "idb.exe") + "\"");
-            Seed(run, @"SOFTWARE\DRAREREX\Intellect", "InstallPath", install, "Language", "en");
-            Seed(run, @"SOFTWARE\DRAREREX\Intellect\DB", "monitorsstv_main", MainCs);
-            Seed(run, Service, "IPAddress", "127.0.0.1", "IPPort", "7001");
-            Seed(run, @"SOFTWARE\BraviZa\MonitorSSTV", "MONCONNECT", MonConnect);
+            run.SetLocalMachineValues(@"SOFTWARE\DRAREREX\Intellect", "InstallPath", install, "Language", "en");
+            run.SetLocalMachineValues(@"SOFTWARE\DRAREREX\Intellect\DB", "monitorsstv_main", MainCs);
+            run.SetLocalMachineValues(Service, "IPAddress", "127.0.0.1", "IPPort", "7001");
+            run.SetLocalMachineValues(@"SOFTWARE\BraviZa\MonitorSSTV", "MONCONNECT", MonConnect);
             return run;
         }
 
@@ -100,7 +86,7 @@ namespace DRAREREX.Tests
             {
                 // edits reach the registry without a save; activation copies the profile to the service keys
                 Assert.Equal("Config_002 Config_002", Run(run, "add", "set:Config_002:IpAddress=127.0.0.2", "set:Config_002:IpPort=7002",
-                    "set:Config_002:ConnectionStringRaw=" + MonConnect, "set:Config_002:MainConnectionStringRaw=" + Encrypt(MainCs), "remove:Config_001"));
+                    "set:Config_002:ConnectionStringRaw=" + MonConnect, "set:Config_002:MainConnectionStringRaw=" + ProgramRun.Encrypt(MainCs), "remove:Config_001"));
                 Assert.Equal("127.0.0.2", run.LocalMachineValue(Env + @"\Config_002", "VHostAddress"));
                 Assert.Equal(new[] { "127.0.0.2", "7002" }, new[] { "IPAddress", "IPPort" }.Select(n => run.LocalMachineValue(Service, n)));
                 Assert.Equal("Config_001 Config_001", Run(run, "remove:Config_002"));

@@ -1,11 +1,9 @@
 using System;
 using System.Data.EntityClient;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using EntityModelCodeGenerator;
 using Mono.Data.Sqlite;
 using Xunit;
@@ -22,10 +20,8 @@ namespace DRAREREX.Tests
         /// <summary>Stores the connection string <paramref name="name"/> where cs.dll reads it; returns the database file.</summary>
         private static string Seed(ProgramRun run, string name, string dataSource, string catalog)
         {
-            string key = Path.Combine(run.Registry, "LocalMachine", "software", "drarerex", "intellect", "db");
-            Directory.CreateDirectory(key);
-            new XElement("values", new XElement("value", new XAttribute("name", name), new XAttribute("type", "string"),
-                $"Provider=SQLOLEDB.1;Integrated Security=SSPI;Persist Security Info=False;Initial Catalog={catalog};Data Source={dataSource}")).Save(Path.Combine(key, "values.xml"));
+            run.SetLocalMachineValues(@"SOFTWARE\DRAREREX\Intellect\DB", name,
+                $"Provider=SQLOLEDB.1;Integrated Security=SSPI;Persist Security Info=False;Initial Catalog={catalog};Data Source={dataSource}");
             return Path.Combine(run.Home, ".sqlserver-standin", "127.0.0.1_sqlexpress", catalog.ToLowerInvariant() + ".mdf");
         }
 
@@ -61,14 +57,8 @@ namespace DRAREREX.Tests
             {
                 for (int i = 0; i < 300; i++, Thread.Sleep(200))
                 {
-                    var search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^Warning$") { UseShellExecute = false, RedirectStandardOutput = true });
-                    string window = search.StandardOutput.ReadToEnd().Split('\n')[0].Trim();
-                    search.WaitForExit();
-                    if (window.Length == 0)
-                        continue;
-                    Thread.Sleep(500);
-                    Process.Start("xdotool", "key --window " + window + " Return").WaitForExit();
-                    return true;
+                    if (ProgramRun.AnswerBoxes("^Warning$"))
+                        return true;
                 }
                 return false;
             });

@@ -82,9 +82,7 @@ namespace DRAREREX.Tests
 
         private Process Start(string program, string file, string sql)
         {
-            var info = new ProcessStartInfo(program, "\"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Run.Registry;
-            info.EnvironmentVariables["HOME"] = Run.Home;
+            var info = Run.StartInfo(program, "\"" + file + "\"");
             info.EnvironmentVariables["RUN_ROOT"] = Run.Root;
             info.EnvironmentVariables["MSSQL_STANDIN_DIR"] = sql;
             info.EnvironmentVariables["CONFIGURATION"] = new DirectoryInfo(ProgramRun.OutputOf("")).Parent.Name;

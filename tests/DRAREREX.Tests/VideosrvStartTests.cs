@@ -24,10 +24,7 @@ namespace DRAREREX.Tests
 
             public App(ProgramRun run, string program, params string[] args)
             {
-                var info = new ProcessStartInfo(program, string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")))
-                    { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-                info.EnvironmentVariables["MONO_REGISTRY_PATH"] = run.Registry;
-                info.EnvironmentVariables["HOME"] = run.Home;
+                var info = run.StartInfo(program, string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")));
                 info.EnvironmentVariables["RUN_ROOT"] = run.Root;
                 info.EnvironmentVariables["MSSQL_STANDIN_DIR"] = Path.Combine(run.Root, "sql");
                 info.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -118,10 +115,7 @@ namespace DRAREREX.Tests
                     // each shows its error box (caption from the exe's own resources) and exits once it is answered
                     for (int i = 0; i < 60 && !(app.Exited(0) && second.Exited(0)); i++, Thread.Sleep(500))
                     {
-                        var search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^MES_ERROR_CAPTION$") { UseShellExecute = false, RedirectStandardOutput = true });
-                        foreach (var window in search.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
-                            Process.Start("xdotool", "key --window " + window.Trim() + " Return").WaitForExit();
-                        search.WaitForExit();
+                        ProgramRun.AnswerBoxes("^MES_ERROR_CAPTION$");
                     }
                     Assert.True(app.Exited(0) && second.Exited(0), app.Output + second.Output);
                 }
