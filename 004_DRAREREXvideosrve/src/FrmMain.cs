@@ -290,13 +290,13 @@ namespace DRAREREX.videosrv_e
                 _log.Error("Can't scan the request queue", e.Error);
             if (e.Error != null || (int)e.Result != 0)
                 return;
-            var atm = DbConnector.Instance.MonitorSstvContext.atm_list.First(a => a.Terminal_id == xml.objectId);
             if (xml.titles == "0")
             {
                 addVideoTask(xml, xml.dt, xml.cam);
                 finishQuery(xml, AppSettings.Instance.QueryPathOutSuccess);
                 return;
             }
+            var atm = DbConnector.Instance.MonitorSstvContext.atm_list.First(a => a.Terminal_id == xml.objectId);
             var search = new SearchWorker(AppSettings.Instance.DestinationIpPoint,
                 String.Format(Stuff.ANSWER_FILE_PATTERN, AppSettings.Instance.DownloadPath, AppSettings.Instance.SecureCode), AppSettings.Instance.ReceiveTimeout);
             search._xmlSettings = (XmlSettings)xml.Clone();
