@@ -297,8 +297,19 @@ namespace DRAREREX.videosrv_e
                 return;
             }
             var atm = DbConnector.Instance.MonitorSstvContext.atm_list.First(a => a.Terminal_id == xml.objectId);
-            var search = new SearchWorker(AppSettings.Instance.DestinationIpPoint,
-                String.Format(Stuff.ANSWER_FILE_PATTERN, AppSettings.Instance.DownloadPath, AppSettings.Instance.SecureCode), AppSettings.Instance.ReceiveTimeout);
+            SearchWorker search;
+            try
+            {
+                search = new SearchWorker(AppSettings.Instance.DestinationIpPoint,
+                    String.Format(Stuff.ANSWER_FILE_PATTERN, AppSettings.Instance.DownloadPath, AppSettings.Instance.SecureCode), AppSettings.Instance.ReceiveTimeout);
+            }
+            catch (VideosrvLinkException ex)
+            {
+                // Нет связи с VIDEOSRV: поиск не состоялся, очередь идёт дальше
+                Stuff.LogEx(String.Format("{0} Search failed: {1}", xml.fileNameXml, ex.Message), true);
+                finishQuery(xml, AppSettings.Instance.QueryPathOutFail);
+                return;
+            }
             search._xmlSettings = (XmlSettings)xml.Clone();
             search.SetXmlParams(atm.Name, atm.CamCnt);
             search.RunWorkerCompleted += searchWorker_RunWorkerCompleted;
@@ -391,10 +402,17 @@ namespace DRAREREX.videosrv_e
 
         private void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Выход: все задачи останавливаются без ожидания ответа
+            // Выход: новые задачи не запускаются, все идущие останавливаются без ожидания ответа VIDEOSRV
+            tmrTasks.Stop();
+            tmrQuery.Stop();
             foreach (var worker in _workers.Values)
                 worker.Abort();
+            // Программа завершается после того, как задачи запишут свою остановку (не дольше STOP_WORKERS_TIMEOUT)
+            for (var sw = Stopwatch.StartNew(); _workers.Count > 0 && sw.Elapsed.TotalSeconds < STOP_WORKERS_TIMEOUT; System.Threading.Thread.Sleep(50))
+                Application.DoEvents();
         }
+
+        private const int STOP_WORKERS_TIMEOUT = 30;
 
         private void FrmMain_FormClosed(object sender, FormClosedEventArgs e)
         {

@@ -38,7 +38,6 @@ namespace DRAREREX.videosrv_e {
 
         private void initInterface() {
             refreshGrid(DEFAULT_SORT_FIELD);
-            initGrid();
             var symbolIndex = rtbLegend.Text.Length;
             rtbLegend.Text += Properties.Resources.UI_OBJECTS_LEGEND_RED;
             // Only the first word of the appended legend text is bolded and coloured.
@@ -61,10 +60,6 @@ namespace DRAREREX.videosrv_e {
             groupBoxLookUp.Text = Properties.Resources.SG_OBJECT_SEARCH;
             rbID.Text = Properties.Resources.SG_OBJECT_ID;
             rbNames.Text = Properties.Resources.SG_OBJECT_CAPTION;
-
-            // Set after the first binding so later rebinds keep the configured columns instead of
-            // regenerating them.
-            dgvObjectList.AutoGenerateColumns = false;
         }
 
         private void refreshGrid(string sortField = DEFAULT_SORT_FIELD) {
@@ -116,6 +111,12 @@ namespace DRAREREX.videosrv_e {
                     : DbConnector.Instance.MonitorSstvContext.atm_list
                     .Where(r => !filtrByIgnore.Contains(r.Terminal_id) && !filtrByCSK.Contains(r.Terminal_id)).OrderBy(r => sortField == DEFAULT_SORT_FIELD ? r.Name : r.Terminal_id).ToList();
             }
+            // Столбцы создаются заново при каждой привязке (так их создаёт Mono)
+            initGrid();
+            // Mono не уменьшает полосу прокрутки после скрытия столбцов, а при выборе ячейки прокручивает таблицу
+            // и на ширину скрытых столбцов, за видимые: прокручивать нечего, видимые столбцы помещаются целиком
+            foreach (var bar in dgvObjectList.Controls.OfType<HScrollBar>())
+                bar.Maximum = 0;
             dgvObjectList.Invalidate();
             dgvObjectList.ResumeLayout();
 

@@ -110,6 +110,8 @@ namespace DRAREREX.videosrv_e
                     // itself throws.
                     _singleInstance.ReleaseMutex();
                     Application.Exit();
+                    // Mono's Application.Exit ends only the innermost message loop (an open dialog's)
+                    Environment.Exit(1);
                 }
             }
         }

@@ -142,7 +142,7 @@ namespace DRAREREX.videosrv_e
             // The camera number is the 1-based position in the list, not the id in brackets, so
             // the third item gives 3.
             int cameraNum = cbCamera.SelectedIndex + 1, timeout = 0;
-            DateTime cameraTime = dpDateFrom.Value;
+            DateTime cameraTime = dpDateFrom.Value.AddTicks(-dpDateFrom.Value.Ticks % TimeSpan.TicksPerSecond);
 
             if (!int.TryParse(cbTimeout.Text, out timeout))
             {

@@ -132,19 +132,31 @@ namespace DRAREREX.Tests
         public void NewFramesTaskIsStoredReportedRunToDoneAndItsFramesOpened()
         {
             AddObject("ATM21", 1);
-            var time = DateTime.Today.AddDays(-1).Add(new TimeSpan(9, 30, 15));
+            var time = DateTime.Today.AddDays(-1).Add(new TimeSpan(0, 9, 30, 15, 250));
             Click("btnNewFrames");
             var select = Dialog<ObjectSelectForm>();
             Do(() =>
             {
                 var grid = Field<DataGridView>(select, "dgvObjectList");
                 grid.Rows.Cast<DataGridViewRow>().Single(r => ((atm_list)r.DataBoundItem).Terminal_id == "ATM21").Selected = true;
+                // a header click sorts by its column, a second one reverses the order; the object stays selected and in view
+                foreach (var descending in new[] { false, true })
+                {
+                    typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[]
+                        { new DataGridViewCellMouseEventArgs(grid.Columns["Terminal_id"].Index, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                    var ids = grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["Terminal_id"].Value).ToList();
+                    Assert.Equal(descending ? ids.OrderByDescending(i => i) : ids.OrderBy(i => i), ids);
+                    Assert.Equal("ATM21", ((atm_list)grid.SelectedRows[0].DataBoundItem).Terminal_id);
+                    Assert.Equal(0, grid.HorizontalScrollingOffset);
+                }
                 select.DialogResult = DialogResult.OK;
             });
             var frames = Dialog<TaskFrames>();
             Do(() =>
             {
-                frames.dpDateFrom.Value = time;
+                // the picker keeps the milliseconds of the moment it was set; the typed ones replace them
+                frames.dpDateFrom.Value = time.AddMilliseconds(131);
+                Field<NumericUpDown>(frames, "edMilliseconds").Value = 250;
                 Field<ComboBox>(frames, "cbCount").Text = "3";
                 Field<Control>(frames, "cbDistance").Text = "500";
                 Field<Button>(frames, "btnCreate").PerformClick();
@@ -174,7 +186,9 @@ namespace DRAREREX.Tests
             Until(() => Task(t => t.TaskID == paused.TaskID).Status == (int)TaskStatus.Paused);
             Assert.Equal((int)TaskStatus.Downloading, Task(t => t.TaskID == aborted.TaskID).Status);
             Close();
-            Until(() => Task(t => t.TaskID == aborted.TaskID).Status == (int)TaskStatus.Paused);
+            // the window has waited for its workers: each has recorded its stop
+            Assert.Empty(Field<System.Collections.IDictionary>(_window, "_workers"));
+            Assert.Equal((int)TaskStatus.Paused, Task(t => t.TaskID == aborted.TaskID).Status);
         }
 
         [Fact]
@@ -240,8 +254,26 @@ namespace DRAREREX.Tests
                 .Where(t => t != null).Select(t => t.CameraTime.Hour + ":" + t.CameraNum));
             Assert.Contains(Context.lookup_info.ToList(), l => l.Info == "retained");
 
+            // the video server unreachable: the search fails, its request goes to OutFail, the queue goes on
+            var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
+            var port = client.DestPort;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            client.DestPort = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            try
+            {
+                Moved(Request("unreachable", "retained", 0, day.ToString("dd-MM-yyyy HH:mm:ss"), day.AddHours(23).ToString("dd-MM-yyyy HH:mm:ss")), "OutFail");
+            }
+            finally
+            {
+                client.DestPort = port;
+            }
+
             Moved(Request("faulty", "0", 99, day.ToString("dd-MM-yyyy HH:mm:ss")), "OutError");
-            Assert.Contains("faulty.xml The parameter \"Cam\" is incorrect (99)", File.ReadAllText(Path.Combine(Query, "In", "query_" + DateTime.Now.Month + ".log")));
+            var log = File.ReadAllText(Path.Combine(Query, "In", "query_" + DateTime.Now.Month + ".log"));
+            Assert.Contains("faulty.xml The parameter \"Cam\" is incorrect (99)", log);
+            Assert.Contains("unreachable.xml Search failed: " + VideosrvRun.Resource("MES_CANT_CONNECT_VIDEOSRV"), log);
         }
     }
 }
