@@ -306,8 +306,7 @@ namespace DRAREREX.videosrv_e
             catch (VideosrvLinkException ex)
             {
                 // Нет связи с VIDEOSRV: поиск не состоялся, очередь идёт дальше
-                Stuff.LogEx(String.Format("{0} Search failed: {1}", xml.fileNameXml, ex.Message), true);
-                finishQuery(xml, AppSettings.Instance.QueryPathOutFail);
+                searchFailed(xml, ex.Message);
                 return;
             }
             search._xmlSettings = (XmlSettings)xml.Clone();
@@ -334,10 +333,8 @@ namespace DRAREREX.videosrv_e
             search.Dispose();
             if (e.Error != null || e.Cancelled || !(e.Result is DataResponse) || ((DataResponse)e.Result).RespCode != 0)
             {
-                Stuff.LogEx(String.Format("{0} Search failed: {1}", xml.fileNameXml,
-                    e.Error != null ? e.Error.Message : e.Cancelled ? Resources.MES_SEARCH_CANCELLED
-                    : e.Result is DataResponse ? ResponseCodeHelper.DecodeResponseCode(((DataResponse)e.Result).RespCode) : e.Result), true);
-                finishQuery(xml, AppSettings.Instance.QueryPathOutFail);
+                searchFailed(xml, e.Error != null ? e.Error.Message : e.Cancelled ? Resources.MES_SEARCH_CANCELLED
+                    : e.Result is DataResponse ? ResponseCodeHelper.DecodeResponseCode(((DataResponse)e.Result).RespCode) : e.Result);
                 return;
             }
             var found = File.ReadAllLines(search.ResultFileName).Select(l => l.Split(';')).Where(f => f.Length > 2).ToList();
@@ -389,6 +386,15 @@ namespace DRAREREX.videosrv_e
             Stuff.LogEx(String.Format("{0} Task {1}: camera {2}, {3}, {4} s, start at {5}", xml.fileNameXml, task.TaskID, cam,
                 cameraTime.ToString(Stuff.XmlDatetimeFormat), task.Duration, xml.dtExec.ToString(Stuff.XmlDatetimeFormat)));
             refreshGrid();
+        }
+
+        /// <summary>
+        /// Поиск не состоялся: причина - в журнал запросов, запрос - в OutFail
+        /// </summary>
+        private void searchFailed(XmlSettings xml, object reason)
+        {
+            Stuff.LogEx(String.Format("{0} Search failed: {1}", xml.fileNameXml, reason), true);
+            finishQuery(xml, AppSettings.Instance.QueryPathOutFail);
         }
 
         private void finishQuery(XmlSettings xml, string folder)

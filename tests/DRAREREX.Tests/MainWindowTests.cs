@@ -257,10 +257,7 @@ namespace DRAREREX.Tests
             // the video server unreachable: the search fails, its request goes to OutFail, the queue goes on
             var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
             var port = client.DestPort;
-            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            closed.Start();
-            client.DestPort = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
+            client.DestPort = VideosrvRun.FreePort();
             try
             {
                 Moved(Request("unreachable", "retained", 0, day.ToString("dd-MM-yyyy HH:mm:ss"), day.AddHours(23).ToString("dd-MM-yyyy HH:mm:ss")), "OutFail");

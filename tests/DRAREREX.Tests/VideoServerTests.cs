@@ -41,10 +41,7 @@ namespace DRAREREX.Tests
             prepare.WaitForExit();
             Assert.True(prepare.ExitCode == 0, output);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Run.Registry);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            listener.Stop();
+            string port = FreePort().ToString();
             using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BraviZa\VHOST\VHostService", true))
             {
                 key.SetValue("IPPort", port);
@@ -87,6 +84,16 @@ namespace DRAREREX.Tests
             info.EnvironmentVariables["MSSQL_STANDIN_DIR"] = sql;
             info.EnvironmentVariables["CONFIGURATION"] = new DirectoryInfo(ProgramRun.OutputOf("")).Parent.Name;
             return Process.Start(info);
+        }
+
+        /// <summary>A local port that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>A property of one of videosrv_e's internal classes (of its Instance, if not static).</summary>
