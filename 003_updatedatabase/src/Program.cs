@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -44,6 +46,18 @@ namespace update_database
 
 		    stamp = string.Format("UPDATE_DATABASE.EXE : {0}", message);
 		    OutputDebugString(stamp);
+        }
+
+		/// <summary>
+		/// Строка подключения для лога: без пароля.
+		/// </summary>
+		/// <param name="builder">Строка подключения.</param>
+		private static string WithoutPassword(OleDbConnectionStringBuilder builder)
+        {
+            var copy = new OleDbConnectionStringBuilder(builder.ConnectionString);
+            copy.Remove("Password");
+            copy.Remove("Pwd");
+            return copy.ConnectionString;
         }
 
 		/// <summary>
@@ -95,6 +109,7 @@ namespace update_database
 						if (hKey != null)
 						{
 							retVal = hKey.GetValue(keyName);
+							hKey.Close();
 						}
 						hklm.Close();
 					}
@@ -121,7 +136,7 @@ namespace update_database
         {
             try
             {
-		        var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regPlatform);
+		        using (var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regPlatform))
                 // If the key does not exist it is created with read-write access, so the value can
                 // be written.
                 using (var hKey = hklm.OpenSubKey(keyPath, true) ?? hklm.CreateSubKey(keyPath, RegistryKeyPermissionCheck.ReadWriteSubTree))
@@ -183,7 +198,7 @@ namespace update_database
 	            string db = Get(regKeyName);
 	// Modify connection string: remove Initial Catalog and save it
 	            var sqlConnectionString = new OleDbConnectionStringBuilder(db);
-				AddLog(log, "Original connection string: " + sqlConnectionString.ConnectionString);
+				AddLog(log, "Original connection string: " + WithoutPassword(sqlConnectionString));
 
 				const string INITIAL_CATALOG = "Initial Catalog";
 				string initialCatalog = string.Empty;
@@ -225,15 +240,15 @@ namespace update_database
 // Connection
                 using (var con = new OleDbConnection(sqlConnectionString.ConnectionString))
                 {
-		            AddLog(log, "Using connection string: " + sqlConnectionString.ConnectionString);
+		            AddLog(log, "Using connection string: " + WithoutPassword(sqlConnectionString));
 					AddLog(log, "Open database...");
                     con.Open();
 
-	                if (file != DELETE_OPERATION)
+	                if (file != DELETE_OPERATION && !string.IsNullOrEmpty(initialCatalog))
 	                {
                         // The database must exist before the ALTER steps and before the script's
-                        // leading USE. If the catalog name is empty, no USE is added and the
-                        // script runs against the connection's default database.
+                        // leading USE. If the catalog name is empty, these steps are skipped, no USE
+                        // is added and the script runs against the connection's default database.
                         if (sqlBufferModified && !string.IsNullOrEmpty(initialCatalog))
                         {
                             var s = string.Format("IF DB_ID (N'{0}') IS NULL CREATE DATABASE [{1}]", initialCatalog.Replace("'", "''"), quotedCatalog);
@@ -285,12 +300,9 @@ namespace update_database
                         }
 	                }
 
-                    // Batches split only on "GO" followed by a line break, case-sensitive. A "GO"
-                    // on the script's final line with no line break after it stays in the last
-                    // batch and is sent to the server. Blank lines were dropped on load, so each
-                    // batch keeps only non-empty lines.
-                    string[] delim = { "GO" + Environment.NewLine };
-                    var split = sqlBuffer.Split(delim, StringSplitOptions.RemoveEmptyEntries);
+                    // Batches split only on lines that are just "GO", case-sensitive. Blank lines
+                    // were dropped on load, so each batch keeps only non-empty lines.
+                    var split = Regex.Split(sqlBuffer, "^GO" + Environment.NewLine, RegexOptions.Multiline).Where(b => b.Length > 0);
                     foreach (string s in split)
                     {
 				        using (var cmd = new OleDbCommand(s, con))

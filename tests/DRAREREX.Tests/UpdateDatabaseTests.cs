@@ -98,6 +98,20 @@ namespace DRAREREX.Tests
         }
 
         [Fact]
+        public void WithoutACatalogTheScriptRunsOnTheDefaultDatabaseAndThePasswordIsNotLogged()
+        {
+            using (var run = new ProgramRun())
+            {
+                run.SetLocalMachineValues(@"SOFTWARE\DRAREREX\Intellect\DB", "data", "Provider=SQLOLEDB.1;User ID=sa;Password=Secret1;Data Source=127.0.0.1");
+                string log = RunLogged(run, out int exitCode, "data", Schema);
+                Assert.True(exitCode == 0, log);
+                Assert.DoesNotContain("ALTER DATABASE", log);
+                Assert.Contains("CREATE TABLE [DlClients]", log);
+                Assert.DoesNotContain("Secret1", log);
+            }
+        }
+
+        [Fact]
         public void TurkishServerCollationIsChangedForTheDatabase()
         {
             using (var run = new ProgramRun())
