@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Management;
 using System.Net;
 using System.Windows;
@@ -60,12 +61,12 @@ namespace DRAREREX.ARMSelector
     }
 
     /// <summary>
-    /// Needs ActiveConfig to be a key of Configs. Setting SelectedItem raises SelectionChanged at
-    /// once, and that handler loads the text boxes.
+    /// Selects the active config, or the first one when none is active (its activation failed).
+    /// Setting SelectedItem raises SelectionChanged at once, and that handler loads the text boxes.
     /// </summary>
     private void selectActiveConfig()
     {
-      LbConfigList.SelectedItem = _configManager.Configs[_configManager.ActiveConfig];
+      LbConfigList.SelectedItem = _configManager.Configs.ContainsKey(_configManager.ActiveConfig) ? _configManager.Configs[_configManager.ActiveConfig] : _configManager.Configs.Values.FirstOrDefault();
       _currentConfig = LbConfigList.SelectedItem as VHostConfig;
     }
 
@@ -194,7 +195,13 @@ namespace DRAREREX.ARMSelector
     private bool saveCurrentConfig()
     {
       // Every check runs, so all errors show in one pass. Fields that pass are written even when
-      // others fail. Editing stays true after any failure, which keeps the italic marker.
+      // others fail. Editing stays true after any failure, which keeps the italic marker. Without a
+      // selected config there is nothing to save.
+      if (_currentConfig == null)
+      {
+        return false;
+      }
+
       bool error = false;
       try
       {
@@ -300,15 +307,16 @@ namespace DRAREREX.ARMSelector
         editConnectionString(ref connStr);
 
         // If the result lacks any of these case-sensitive keys, the old string is kept. Exceptions
-        // are swallowed and also leave it unchanged.
+        // are shown and also leave it unchanged.
         if (connStr != string.Empty && connStr.Contains("Provider") && connStr.Contains("Initial Catalog") && connStr.Contains("Data Source"))
         {
             _currentConfig.ConnectionString = connStr;
             TbConnStr.Text = _currentConfig.ConnectionStringMasked;
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        MsgDlg.Instance.ShowError(ex.Message);
       }
     }
 
@@ -326,8 +334,9 @@ namespace DRAREREX.ARMSelector
           TbMainConnStr.Text = _currentConfig.MainConnectionStringMasked;
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        MsgDlg.Instance.ShowError(ex.Message);
       }
     }
 
@@ -414,13 +423,17 @@ namespace DRAREREX.ARMSelector
     private void Window_Closing(object sender, CancelEventArgs e)
     {
       // A failed save cancels closing, so the window stays open until the fields pass.
-      if (_currentConfig.Editing && !saveCurrentConfig())
+      if (_currentConfig != null && _currentConfig.Editing && !saveCurrentConfig())
       {
         e.Cancel = true;
         return;
       }
 
-      _configManager.UpdateActiveConfigParams();
+      // Without an active config (none was loaded, or its activation failed) nothing is pushed.
+      if (_configManager.Configs.ContainsKey(_configManager.ActiveConfig))
+      {
+        _configManager.UpdateActiveConfigParams();
+      }
     }
 
     #endregion
@@ -432,14 +445,17 @@ namespace DRAREREX.ARMSelector
       string selectstr = string.Format("select CommandLine from Win32_Process where Name='{0}'", safeName);
       try
       {
-        ManagementObjectSearcher searcher = new ManagementObjectSearcher(selectstr);
-        ManagementObjectCollection retObjectCollection = searcher.Get();
+        using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(selectstr))
+        using (ManagementObjectCollection retObjectCollection = searcher.Get())
         foreach (ManagementObject retObject in retObjectCollection)
         {
-          // An empty cmdLine matches any command line. Any exception during the query yields
-          // false.
-          if (retObject["CommandLine"].ToString().Contains(cmdLine))
-            return true;
+          // An empty cmdLine matches any command line, also an unreadable (null) one. Any exception
+          // during the query yields false.
+          using (retObject)
+          {
+            if ((retObject["CommandLine"]?.ToString() ?? string.Empty).Contains(cmdLine))
+              return true;
+          }
         }
       }
       catch

@@ -210,7 +210,7 @@ namespace DRAREREX.ARMSelector
           var strConnectParams = "/set_cs" + " " + quoteArgument(NameDB + "=" + CS);
 
           //Запускаем idb с командой
-          Process.Start(strConnectionPath, strConnectParams);
+          Process.Start(strConnectionPath, strConnectParams)?.Dispose();
 
           fRet = true;
         }
@@ -361,6 +361,7 @@ namespace DRAREREX.ARMSelector
         _cfgListBinding.Add(name, binder);
       }
 
+      key?.Close();
       return binder;
     }
 

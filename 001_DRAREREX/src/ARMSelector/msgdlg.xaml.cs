@@ -41,7 +41,7 @@ namespace DRAREREX.ARMSelector
 
     private Size MeasureTextSize(string text, FontFamily fontFamily,
       FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch,
-      double fontSize)
+      double fontSize, double maxTextWidth = 0)
     {
       var ft = new FormattedText(
           text,
@@ -50,6 +50,10 @@ namespace DRAREREX.ARMSelector
           new Typeface(fontFamily, fontStyle, fontWeight, fontStretch),
           fontSize,
           Brushes.Black);
+      if (maxTextWidth > 0)
+      {
+        ft.MaxTextWidth = maxTextWidth;
+      }
 
       return new Size(ft.Width, ft.Height);
     }
@@ -77,9 +81,11 @@ namespace DRAREREX.ARMSelector
         textBlock.FontWeight, textBlock.FontStretch, textBlock.FontSize);
 
       // Text wider than the limit is clamped to the limit minus the 60 left margin and 20 right
-      // padding, so it wraps. For example, 1344-60-20 = 1264.
+      // padding, so it wraps, and its height is measured again at that width. For example,
+      // 1344-60-20 = 1264.
       textBlock.Width = textBlock.Margin.Left + size.Width + 20 > available_width ? available_width - textBlock.Margin.Left - 20 : size.Width;
-      textBlock.Height = size.Height;
+      textBlock.Height = textBlock.Width < size.Width ? MeasureTextSize(msg, textBlock.FontFamily, textBlock.FontStyle,
+        textBlock.FontWeight, textBlock.FontStretch, textBlock.FontSize, textBlock.Width).Height : size.Height;
       textBlock.Text = msg;
 
       // The window is never narrower than 350. Height is the fixed 130 plus the measured text
