@@ -64,18 +64,20 @@ namespace DRAREREX.videosrv_e
             if (percentage > 0.0)
             {
                 // Draw the progress bar and the text.
-                g.FillRectangle(new SolidBrush(ProgressColor), cellBounds.X + _barTopOffset.X,
-                    cellBounds.Y + _barTopOffset.Y, Convert.ToInt32((percentage * cellBounds.Width + _barBottomOffset.X)),
-                    cellBounds.Height + _barBottomOffset.Y);
+                using (var progressBrush = new SolidBrush(ProgressColor))
+                    g.FillRectangle(progressBrush, cellBounds.X + _barTopOffset.X,
+                        cellBounds.Y + _barTopOffset.Y, Convert.ToInt32((percentage * cellBounds.Width + _barBottomOffset.X)),
+                        cellBounds.Height + _barBottomOffset.Y);
             }         
 
             // When the current row is selected and there is no bar, the selection foreground
             // colour is used so the text stays readable on the highlight. Once a bar is drawn, the
-            // normal foreground colour is used on the light green. DataGridView.CurrentRow must
-            // not be null at this point.
-            g.DrawString(sProgress + PERCENT_SIGN, cellStyle.Font,
-                DataGridView.CurrentRow.Index != rowIndex || percentage > 0.0 ? foreColorBrush : new SolidBrush(cellStyle.SelectionForeColor),
-                cellBounds.X + ((cellBounds.Width - width) / 2), cellBounds.Y + ((cellBounds.Height - height) / 2));
+            // normal foreground colour is used on the light green, as it is without a current row.
+            using (var selectionBrush = new SolidBrush(cellStyle.SelectionForeColor))
+                g.DrawString(sProgress + PERCENT_SIGN, cellStyle.Font,
+                    DataGridView.CurrentRow?.Index != rowIndex || percentage > 0.0 ? foreColorBrush : selectionBrush,
+                    cellBounds.X + ((cellBounds.Width - width) / 2), cellBounds.Y + ((cellBounds.Height - height) / 2));
+            foreColorBrush.Dispose();
         }
         #endregion
     }

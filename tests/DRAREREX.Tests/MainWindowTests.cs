@@ -172,6 +172,8 @@ namespace DRAREREX.Tests
                 .Select(r => r.Cells["Status"].FormattedValue).FirstOrDefault()) == VideosrvRun.Resource("UI_STATUS_STOPPED"));
             Until(() => File.Exists(ViewerLog));
             Assert.Contains(DownloadTaskHelper.GetFramesFilenames(task).First(), File.ReadAllText(ViewerLog));
+            // the progress cells paint without a current row too
+            Do(() => { Grid.CurrentCell = null; Grid.DrawToBitmap(new System.Drawing.Bitmap(Grid.Width, Grid.Height), Grid.ClientRectangle); });
         }
 
         [Fact]

@@ -92,7 +92,8 @@ namespace DRAREREX.videosrv_e.Controls
                     e.Graphics.FillRectangle(brush, e.Bounds);
             }
 
-            e.Graphics.DrawString(Items[e.Index].ToString(), Font, new SolidBrush(ForeColor), new RectangleF(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
+            using (Brush brush = new SolidBrush(ForeColor))
+                e.Graphics.DrawString(Items[e.Index].ToString(), Font, brush, new RectangleF(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
 
             if (DroppedDown) Invalidate();
         }
@@ -104,21 +105,20 @@ namespace DRAREREX.videosrv_e.Controls
                 new Pen(BorderSelectedColor, 1) : 
                 new Pen(BorderColor, 1);
             
-            pe.Graphics.FillRectangle(new SolidBrush(BackColor), 0, 0, 
-                ClientRectangle.Width, ClientRectangle.Height);
+            using (Brush brush = new SolidBrush(BackColor))
+                pe.Graphics.FillRectangle(brush, 0, 0, 
+                    ClientRectangle.Width, ClientRectangle.Height);
             
             pe.Graphics.DrawRectangle(borderPen, ClientRectangle.X, ClientRectangle.Y, 
                 ClientRectangle.Width - 1, ClientRectangle.Height - 1);
             
-            pe.Graphics.DrawString(Text, Font, Enabled ?  
-                new SolidBrush(ForeColor) : new SolidBrush(TextDisabledColor), 
-                3, 3);
+            using (Brush brush = new SolidBrush(Enabled ? ForeColor : TextDisabledColor))
+                pe.Graphics.DrawString(Text, Font, brush, 3, 3);
            
             // The drop-down button is a 15x18 block placed 17 pixels from the right edge. When
             // disabled it is filled with TextDisabledColor, the same colour as the text.
-            pe.Graphics.FillRectangle(Enabled ? 
-                new SolidBrush(ButtonColor) : new SolidBrush(TextDisabledColor), 
-                ClientRectangle.Width - 17, 2, 15, 18);
+            using (Brush brush = new SolidBrush(Enabled ? ButtonColor : TextDisabledColor))
+                pe.Graphics.FillRectangle(brush, ClientRectangle.Width - 17, 2, 15, 18);
             
             pe.Graphics.DrawRectangle(borderPen, ClientRectangle.Width - 17, 2, 14, 17);
 
@@ -135,6 +135,7 @@ namespace DRAREREX.videosrv_e.Controls
                 pe.Graphics.DrawLine(borderPen, 
                     new Point(ClientRectangle.Width - 10, 12), new Point(ClientRectangle.Width - 10, 11));
             }
+            borderPen.Dispose();
         }
     }
 }

@@ -53,17 +53,18 @@ namespace DRAREREX.videosrv_e.Controls
                 );
 
             // The polyline runs left along the top, down the left side, across the bottom, up the
-            // right side, then back along the top to stop after the caption width.
+            // right side, then back along the top to stop one interval after the caption.
             var boundedLines = new [] { 
                 new Point(headerBounds.X - HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness),
                 new Point(MIN_PADDING + BorderThickness, MIN_TOP_PADDING + BorderThickness),
                 new Point(MIN_PADDING + BorderThickness, Height - MIN_PADDING - BorderThickness),
                 new Point(Width - MIN_PADDING - BorderThickness, Height - MIN_PADDING - BorderThickness),
                 new Point(Width - MIN_PADDING - BorderThickness, MIN_TOP_PADDING + BorderThickness),
-                new Point(MIN_PADDING + BorderThickness + HEADER_INTERVAL + headerText.Width, MIN_TOP_PADDING + BorderThickness)
+                new Point(headerBounds.X + headerText.Width + HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness)
             };
 
-            pe.Graphics.DrawLines(new Pen(BorderColor, BorderThickness), boundedLines);
+            using (var pen = new Pen(BorderColor, BorderThickness))
+                pe.Graphics.DrawLines(pen, boundedLines);
 
             var headerTextBounds = new Rectangle(
                 headerBounds.X,

@@ -59,14 +59,18 @@ namespace DRAREREX.videosrv_e.Controls
         {
             // Clear paints over the whole control before the custom glyph is drawn.
             pe.Graphics.Clear(BackColor);
-            pe.Graphics.FillEllipse(new SolidBrush(PointBackColor), 1, Height / 2 - 5, 11, 11);
-            pe.Graphics.DrawEllipse(new Pen(PointBorderColor, 1), 1, Height / 2 - 5, 11, 11);
+            using (var brush = new SolidBrush(PointBackColor))
+                pe.Graphics.FillEllipse(brush, 1, Height / 2 - 5, 11, 11);
+            using (var pen = new Pen(PointBorderColor, 1))
+                pe.Graphics.DrawEllipse(pen, 1, Height / 2 - 5, 11, 11);
             if (Checked)
             {
                 // A 3x3 dot centred in the circle: the circle spans x 1 to 12 and the dot x 5 to
                 // 8, both centred at 6.5.
-                pe.Graphics.DrawEllipse(new Pen(PointForeColor, 1), 5, Height / 2 - 1, 3, 3);
-                pe.Graphics.FillEllipse(new SolidBrush(PointForeColor), 5, Height / 2 - 1, 3, 3);
+                using (var pen = new Pen(PointForeColor, 1))
+                    pe.Graphics.DrawEllipse(pen, 5, Height / 2 - 1, 3, 3);
+                using (var brush = new SolidBrush(PointForeColor))
+                    pe.Graphics.FillEllipse(brush, 5, Height / 2 - 1, 3, 3);
             }
             Size radioButtonText = TextRenderer.MeasureText(Text, Font);
             TextRenderer.DrawText(pe.Graphics, Text, Font, new Point(14, Height / 2 - radioButtonText.Height / 2), ForeColor, TextFormatFlags.Default);

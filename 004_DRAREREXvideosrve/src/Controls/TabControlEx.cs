@@ -173,16 +173,14 @@ namespace  DRAREREX.videosrv_e.Controls
                 }
             }
 
-            var format = new StringFormat
+            using (var format = new StringFormat
             {
                 Alignment = StringAlignment.Center, 
                 LineAlignment = StringAlignment.Center
-            };
-
+            })
             // Text is centred within the full tab rectangle.
-            Brush foregroundBrush = isSelected ? new SolidBrush(SelectedColor) : new SolidBrush(ForegroundColor);
-
-            g.DrawString(tabPage.Text, Font, foregroundBrush, tabTextArea, format);
+            using (Brush foregroundBrush = new SolidBrush(isSelected ? SelectedColor : ForegroundColor))
+                g.DrawString(tabPage.Text, Font, foregroundBrush, tabTextArea, format);
         }
     }
 }

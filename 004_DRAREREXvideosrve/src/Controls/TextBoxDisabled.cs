@@ -35,9 +35,11 @@ namespace DRAREREX.videosrv_e.Controls
         {
             // The border uses width and height minus 1 so the right and bottom edges stay inside
             // the client area.
-            pe.Graphics.FillRectangle(new SolidBrush(BackColor), 0, 0, ClientRectangle.Width, ClientRectangle.Height);
+            using (var brush = new SolidBrush(BackColor))
+                pe.Graphics.FillRectangle(brush, 0, 0, ClientRectangle.Width, ClientRectangle.Height);
 
-            pe.Graphics.DrawRectangle(new Pen(BorderColor, 1), ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
+            using (var pen = new Pen(BorderColor, 1))
+                pe.Graphics.DrawRectangle(pen, ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
 
             // Multiline text wraps inside a rectangle inset by 3 pixels. Single-line text is drawn
             // at (3,3), or at (0,2) when LeftAlign is set.
@@ -46,14 +48,16 @@ namespace DRAREREX.videosrv_e.Controls
                 var r = new RectangleF(
                     ClientRectangle.X + 3,
                     ClientRectangle.Y + 3,
-                    ClientRectangle.Width - 3,
-                    ClientRectangle.Height - 3
+                    ClientRectangle.Width - 6,
+                    ClientRectangle.Height - 6
                     );
-                pe.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), r);
+                using (var brush = new SolidBrush(ForeColor))
+                    pe.Graphics.DrawString(Text, Font, brush, r);
             }
             else
             {
-                pe.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), LeftAlign ? 0 : 3, LeftAlign ? 2 : 3);
+                using (var brush = new SolidBrush(ForeColor))
+                    pe.Graphics.DrawString(Text, Font, brush, LeftAlign ? 0 : 3, LeftAlign ? 2 : 3);
             }
         }
     }
