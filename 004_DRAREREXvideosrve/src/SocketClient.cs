@@ -12,7 +12,7 @@ namespace DRAREREX.videosrv_e
     /// </summary>
     class SocketClient : IDisposable
     {
-        private readonly Socket _socket;
+        private Socket _socket;
         private readonly IPEndPoint _endPoint;
 
         private static readonly ILog _log = LogManager.GetLogger(typeof(SocketClient));
@@ -23,7 +23,16 @@ namespace DRAREREX.videosrv_e
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             _socket.Blocking = true;
             _log.Debug("Created");
-            connect();
+            try
+            {
+                connect();
+            }
+            catch
+            {
+                // The caller gets no client to dispose, so the socket is closed here.
+                _socket.Close();
+                throw;
+            }
         }
 
         public void Dispose()
@@ -35,7 +44,7 @@ namespace DRAREREX.videosrv_e
         {
             _log.Debug("Attempt to send message, length: " + message.Length);
             // Connects again on demand if the link is found down before a send.
-            if (!_socket.Connected) _socket.Connect(_endPoint);
+            if (!_socket.Connected) reconnect();
             write(message, 0, message.Length);
             _log.Debug(String.Format("Sent message:\n{0}", Stuff.HexDump(message, 16)));
         }
@@ -43,14 +52,15 @@ namespace DRAREREX.videosrv_e
         public byte[] ReceiveMessage(int maxSize)
         {
             var message = new byte[maxSize];
-            if (!_socket.Connected) _socket.Connect(_endPoint);
+            if (!_socket.Connected) reconnect();
 
             int len = read(message);
 
             // Zero bytes means the peer closed the connection or the receive timed out (see read).
-            // Callers get null, not a partial buffer.
+            // Callers get null; a message cut short comes back at the length read.
             if (len <= 0)
                 return null;
+            Array.Resize(ref message, len);
             return message;
         }
 
@@ -77,11 +87,26 @@ namespace DRAREREX.videosrv_e
             }
         }
 
+        /// <summary>
+        /// A socket that was connected once cannot connect again, so a new one takes its place with
+        /// the receive timeout of the old one.
+        /// </summary>
+        private void reconnect()
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket.Blocking = true;
+            socket.ReceiveTimeout = _socket.ReceiveTimeout;
+            _socket.Close();
+            _socket = socket;
+            connect();
+        }
+
         private void disconnect()
         {
             try
             {
-                _socket.Shutdown(SocketShutdown.Both);
+                // A link the peer dropped, or one closed by an earlier Dispose, has nothing to shut down.
+                if (_socket.Connected) _socket.Shutdown(SocketShutdown.Both);
             }
             finally
             {
@@ -102,13 +127,10 @@ namespace DRAREREX.videosrv_e
                 {
                     bytesWritten += _socket.Send(buffer, offset + bytesWritten, size - bytesWritten, 0);
                 }
-                catch (System.Net.Sockets.SocketException e)
+                catch (System.Net.Sockets.SocketException e) when (e.ErrorCode == 10035 || e.ErrorCode == 997 || e.ErrorCode == 10055)
                 {
                     // Non-fatal, retry.
-                    if (e.ErrorCode == 10035 || e.ErrorCode == 997 || e.ErrorCode == 10055)
-                        Thread.Sleep(30);
-                    else
-                        throw;
+                    Thread.Sleep(30);
                 }
                 catch (Exception ex)
                 {
@@ -125,15 +147,18 @@ namespace DRAREREX.videosrv_e
 
             try
             {
-                // A single Receive call can return fewer bytes than the buffer length. The caller
-                // gets the full buffer either way.
-                bytesWritten = _socket.Receive(buffer, buffer.Length, 0);
+                // A single Receive call can return fewer bytes than the buffer length, so the loop
+                // reads on until the buffer is full or the peer closes the connection.
+                int len;
+                while (bytesWritten < buffer.Length && (len = _socket.Receive(buffer, bytesWritten, buffer.Length - bytesWritten, 0)) > 0)
+                    bytesWritten += len;
                 return bytesWritten;
             }
             catch (Exception ex)
             { // Fail.
                 var soex = ex as SocketException;
-                // 10060 is the Winsock receive timeout. It gives 0 instead of an exception.
+                // 10060 is the Winsock receive timeout. It gives the bytes read so far instead of an
+                // exception.
                 if (soex != null && soex.ErrorCode == 10060) return bytesWritten;
                 _log.Error("Can't read data from socket", ex);
                 throw new VideosrvLinkException(DRAREREX.videosrv_e.Properties.Resources.MES_CANT_RECEIVE_VIDEOSRV, ex, _endPoint);

@@ -227,5 +227,43 @@ namespace DRAREREX.Tests
             Assert.Equal(0, ((DataResponse)result.Result).RespCode);
             Assert.Equal(new[] { day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;1;Card inserted" }, File.ReadAllLines(resultFile));
         }
+
+        /// <summary>A method of videosrv_e's SocketClient, throwing what it throws.</summary>
+        private static object Call(object client, string method, params object[] args)
+        {
+            try { return client.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(client, args); }
+            catch (TargetInvocationException ex) { throw ex.InnerException; }
+        }
+
+        [Fact]
+        public void ClientTakesWholeRepliesAndConnectsAgainAfterTheServerDroppedTheLink()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            byte[] reply = new DataResponse(ResponseCode.RESULT_ERROR_SEEK_FAIL, 5, "").ToByteArray();
+            byte[] request = new StopDownloadMessage("ATM6", SecureCode, 0).ToByteArray();
+            var client = Activator.CreateInstance(VideosrvRun.App.GetType("DRAREREX.videosrv_e.SocketClient"), server.LocalEndpoint);
+            var peer = server.AcceptSocket();
+            // A reply that arrives in two parts
+            System.Threading.Tasks.Task.Run(() => { peer.Send(reply, 4, 0); Thread.Sleep(300); peer.Send(reply, 4, reply.Length - 4, 0); });
+            Assert.Equal(reply, Call(client, "ReceiveMessage", reply.Length));
+            Action drop = () =>
+            {
+                peer.LingerState = new LingerOption(true, 0);
+                peer.Close(); // reset
+                Assert.Throws<VideosrvLinkException>(() => Call(client, "ReceiveMessage", reply.Length));
+            };
+            // After a drop a send connects again...
+            drop();
+            Call(client, "SendMessage", request);
+            peer = server.AcceptSocket();
+            Assert.Equal(request, new BinaryReader(new NetworkStream(peer)).ReadBytes(request.Length));
+            // ...and so does a receive
+            drop();
+            System.Threading.Tasks.Task.Run(() => { peer = server.AcceptSocket(); peer.Send(reply); });
+            Assert.Equal(reply, Call(client, "ReceiveMessage", reply.Length));
+            ((IDisposable)client).Dispose();
+            server.Stop();
+        }
     }
 }
