@@ -256,9 +256,12 @@ namespace DRAREREX.videosrv_e
                     }
                     return false;
                 }
-                // Blocks until a full reply arrives. The timer only sets the cancel flag, so a
-                // timeout is acted on only after the next message returns.
-                byte[] bytesAnswer = _vhostClient.ReceiveMessage(Marshal.SizeOf(_answer));
+                // Waits for a reply at most LOADING_SPIN_WAIT ms at a time: the timer only sets the
+                // cancel flag, which is checked above between the waits.
+                byte[] bytesAnswer = _vhostClient.ReceiveMessage(Marshal.SizeOf(_answer), LOADING_SPIN_WAIT);
+                if (bytesAnswer == null) {
+                    continue;
+                }
                 _answer = DataResponse.Parse(bytesAnswer);
                 // Progress replies repeat while loading. Only the first one and any other code are
                 // logged, which keeps the log short.

@@ -159,6 +159,7 @@ namespace DRAREREX.videosrv_e
         private bool receiveAnswer(ref DoWorkEventArgs e)
         {
             bool repKnowInside = false;
+            byte[] buffer;
             _timeoutTimer.Start();
             do
             {
@@ -169,8 +170,10 @@ namespace DRAREREX.videosrv_e
                 }
 
                 // The buffer size comes from the DataResponse struct layout. ReceiveMessage
-                // returns null when zero bytes are read.
-                byte[] buffer = _vhostClient.ReceiveMessage(Marshal.SizeOf(_answer));
+                // returns null when zero bytes are read; it waits at most WAIT_FILE_SPIN ms, so the
+                // cancel flag set by the timer is checked above while the server stays silent.
+                buffer = _vhostClient.ReceiveMessage(Marshal.SizeOf(_answer), WAIT_FILE_SPIN);
+                if (buffer == null) continue;
                 _answer = DataResponse.Parse(buffer);
 
                 // Looks like our videosrv_e sometimes receives answer twice. Will ignore further occurences.
@@ -180,7 +183,7 @@ namespace DRAREREX.videosrv_e
                     _log.Debug(string.Format("Received message:\n{0}", Stuff.HexDump(buffer, 16)));
                     repKnowInside = (_answer.RespCode == 9);
                 }
-            } while (_answer.RespCode == 9);
+            } while (buffer == null || _answer.RespCode == 9);
             _timeoutTimer.Stop();
             if (_answer.RespCode != 0)
             {

@@ -157,9 +157,9 @@ namespace DRAREREX.videosrv_e
             catch (Exception ex)
             { // Fail.
                 var soex = ex as SocketException;
-                // 10060 is the Winsock receive timeout. It gives the bytes read so far instead of an
-                // exception.
-                if (soex != null && soex.ErrorCode == 10060) return bytesWritten;
+                // 10060 is the Winsock receive timeout (Mono reports 10035). It gives the bytes read so
+                // far instead of an exception.
+                if (soex != null && (soex.ErrorCode == 10060 || soex.ErrorCode == 10035)) return bytesWritten;
                 _log.Error("Can't read data from socket", ex);
                 throw new VideosrvLinkException(DRAREREX.videosrv_e.Properties.Resources.MES_CANT_RECEIVE_VIDEOSRV, ex, _endPoint);
             }

@@ -158,10 +158,10 @@ namespace DRAREREX.Tests
             }
         }
 
-        /// <summary>LoadWorker on a stored task, as the program starts it: the video server from AppSettings, the task's timeout.</summary>
-        private static DlTasks Load(DlTasks task, DownloadQuery query, double timeout, Action<BackgroundWorker> whileRunning = null)
+        /// <summary>LoadWorker on a stored task, as the program starts it: the video server from AppSettings (unless given), the task's timeout.</summary>
+        private static DlTasks Load(DlTasks task, DownloadQuery query, double timeout, Action<BackgroundWorker> whileRunning = null, IPEndPoint endPoint = null)
         {
-            var endPoint = (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
+            endPoint = endPoint ?? (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
             var worker = (BackgroundWorker)Activator.CreateInstance(VideosrvRun.App.GetType("DRAREREX.videosrv_e.LoadWorker"), endPoint, task.TaskID, timeout, 0);
             RunToEnd(worker, query, whileRunning == null ? (Action)null : () => whileRunning(worker));
             VideosrvRun.Context.Refresh(RefreshMode.StoreWins, task);
@@ -185,6 +185,22 @@ namespace DRAREREX.Tests
         {
             var (task, query) = NewFramesTask("ATM2", DateTime.Today.AddDays(-1).AddHours(11), 100);
             Load(task, query, 0.3);
+            Assert.Equal((int)TaskStatus.NetworkError, task.Status);
+            Assert.Equal(VideosrvRun.Resource("MES_ERR_TIME_IS_OUT"), task.Description);
+        }
+
+        [Fact]
+        public void TimeOutEndsTheSearchAndTheTaskWhenTheServerNeverAnswers()
+        {
+            // The server's queue takes the connections and the requests, nothing answers them
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var endPoint = (IPEndPoint)silent.LocalEndpoint;
+            var request = new SearchRequest { NumbATM = "ATM5", SecureCode = SecureCode, DateFrom = DateTime.Today, DateTo = DateTime.Now, Text = "card" };
+            Assert.True(RunToEnd(new SearchWorker(endPoint, Path.Combine(_run.Export, "none.trx"), 0.3), request).Cancelled);
+            // The task's stop message waits for its answer until the server goes away
+            var (task, query) = NewFramesTask("ATM5", DateTime.Today.AddDays(-1).AddHours(13), 3);
+            Load(task, query, 0.3, worker => { Thread.Sleep(2000); silent.Stop(); }, endPoint);
             Assert.Equal((int)TaskStatus.NetworkError, task.Status);
             Assert.Equal(VideosrvRun.Resource("MES_ERR_TIME_IS_OUT"), task.Description);
         }
