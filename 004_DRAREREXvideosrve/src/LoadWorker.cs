@@ -82,6 +82,11 @@ namespace DRAREREX.videosrv_e
             if (_vhostClient != null) {
                 _vhostClient.Dispose();
             }
+            if (disposing) {
+                _getResponseTimer.Dispose();
+                _downloadFileTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         protected override void OnDoWork(DoWorkEventArgs e) {

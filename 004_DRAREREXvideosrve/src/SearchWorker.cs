@@ -74,6 +74,8 @@ namespace DRAREREX.videosrv_e
         protected override void Dispose(bool disposing)
         {
             if (_vhostClient != null) _vhostClient.Dispose();
+            if (disposing) _timeoutTimer.Dispose();
+            base.Dispose(disposing);
         }
 
         protected override void OnDoWork(DoWorkEventArgs e)
