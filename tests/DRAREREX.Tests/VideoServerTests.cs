@@ -158,10 +158,10 @@ namespace DRAREREX.Tests
             }
         }
 
-        /// <summary>LoadWorker on a stored task, as the program starts it: the video server from AppSettings, the task's timeout.</summary>
-        private static DlTasks Load(DlTasks task, DownloadQuery query, double timeout, Action<BackgroundWorker> whileRunning = null)
+        /// <summary>LoadWorker on a stored task, as the program starts it: the video server from AppSettings (unless given), the task's timeout.</summary>
+        private static DlTasks Load(DlTasks task, DownloadQuery query, double timeout, Action<BackgroundWorker> whileRunning = null, IPEndPoint endPoint = null)
         {
-            var endPoint = (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
+            endPoint = endPoint ?? (IPEndPoint)VideosrvRun.Get("AppSettings", "DestinationIpPoint");
             var worker = (BackgroundWorker)Activator.CreateInstance(VideosrvRun.App.GetType("DRAREREX.videosrv_e.LoadWorker"), endPoint, task.TaskID, timeout, 0);
             RunToEnd(worker, query, whileRunning == null ? (Action)null : () => whileRunning(worker));
             VideosrvRun.Context.Refresh(RefreshMode.StoreWins, task);
@@ -185,6 +185,22 @@ namespace DRAREREX.Tests
         {
             var (task, query) = NewFramesTask("ATM2", DateTime.Today.AddDays(-1).AddHours(11), 100);
             Load(task, query, 0.3);
+            Assert.Equal((int)TaskStatus.NetworkError, task.Status);
+            Assert.Equal(VideosrvRun.Resource("MES_ERR_TIME_IS_OUT"), task.Description);
+        }
+
+        [Fact]
+        public void TimeOutEndsTheSearchAndTheTaskWhenTheServerNeverAnswers()
+        {
+            // The server's queue takes the connections and the requests, nothing answers them
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var endPoint = (IPEndPoint)silent.LocalEndpoint;
+            var request = new SearchRequest { NumbATM = "ATM5", SecureCode = SecureCode, DateFrom = DateTime.Today, DateTo = DateTime.Now, Text = "card" };
+            Assert.True(RunToEnd(new SearchWorker(endPoint, Path.Combine(_run.Export, "none.trx"), 0.3), request).Cancelled);
+            // The task's stop message waits for its answer until the server goes away
+            var (task, query) = NewFramesTask("ATM5", DateTime.Today.AddDays(-1).AddHours(13), 3);
+            Load(task, query, 0.3, worker => { Thread.Sleep(2000); silent.Stop(); }, endPoint);
             Assert.Equal((int)TaskStatus.NetworkError, task.Status);
             Assert.Equal(VideosrvRun.Resource("MES_ERR_TIME_IS_OUT"), task.Description);
         }
@@ -226,6 +242,44 @@ namespace DRAREREX.Tests
             var result = RunToEnd(new SearchWorker(endPoint, resultFile, 30), request);
             Assert.Equal(0, ((DataResponse)result.Result).RespCode);
             Assert.Equal(new[] { day.AddHours(9).ToString(Stuff.VHostDatetimeFormat) + ";ATM7;1;Card inserted" }, File.ReadAllLines(resultFile));
+        }
+
+        /// <summary>A method of videosrv_e's SocketClient, throwing what it throws.</summary>
+        private static object Call(object client, string method, params object[] args)
+        {
+            try { return client.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(client, args); }
+            catch (TargetInvocationException ex) { throw ex.InnerException; }
+        }
+
+        [Fact]
+        public void ClientTakesWholeRepliesAndConnectsAgainAfterTheServerDroppedTheLink()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            byte[] reply = new DataResponse(ResponseCode.RESULT_ERROR_SEEK_FAIL, 5, "").ToByteArray();
+            byte[] request = new StopDownloadMessage("ATM6", SecureCode, 0).ToByteArray();
+            var client = Activator.CreateInstance(VideosrvRun.App.GetType("DRAREREX.videosrv_e.SocketClient"), server.LocalEndpoint);
+            var peer = server.AcceptSocket();
+            // A reply that arrives in two parts
+            System.Threading.Tasks.Task.Run(() => { peer.Send(reply, 4, 0); Thread.Sleep(300); peer.Send(reply, 4, reply.Length - 4, 0); });
+            Assert.Equal(reply, Call(client, "ReceiveMessage", reply.Length));
+            Action drop = () =>
+            {
+                peer.LingerState = new LingerOption(true, 0);
+                peer.Close(); // reset
+                Assert.Throws<VideosrvLinkException>(() => Call(client, "ReceiveMessage", reply.Length));
+            };
+            // After a drop a send connects again...
+            drop();
+            Call(client, "SendMessage", request);
+            peer = server.AcceptSocket();
+            Assert.Equal(request, new BinaryReader(new NetworkStream(peer)).ReadBytes(request.Length));
+            // ...and so does a receive
+            drop();
+            System.Threading.Tasks.Task.Run(() => { peer = server.AcceptSocket(); peer.Send(reply); });
+            Assert.Equal(reply, Call(client, "ReceiveMessage", reply.Length));
+            ((IDisposable)client).Dispose();
+            server.Stop();
         }
     }
 }
