@@ -210,10 +210,16 @@ namespace DRAREREX.videosrv_e
             var worker = (LoadWorker)sender;
             _workers.Remove(worker.TaskId);
             worker.Dispose();
-            if (e.Error != null)
-                _log.Error("Task " + worker.TaskId + " failed", e.Error);
-            refreshGrid();
             var task = DbConnector.Instance.MonitorSstvContext.DlTasks.First(t => t.TaskID == worker.TaskId);
+            if (e.Error != null)
+            {
+                // Связь с VIDEOSRV оборвалась (или иной сбой) посреди задачи: задача не остаётся «в работе»
+                _log.Error("Task " + worker.TaskId + " failed", e.Error);
+                task.Status = (int)(e.Error is VideosrvLinkException ? TaskStatus.NetworkError : TaskStatus.FatalError);
+                task.Description = e.Error.Message;
+                DbConnector.Instance.MonitorSstvContext.SaveChanges();
+            }
+            refreshGrid();
             if (task.Status == (int)TaskStatus.Done && task.OpenImmediately != 0)
                 openResult(task);
         }

@@ -194,6 +194,32 @@ namespace DRAREREX.Tests
         }
 
         [Fact]
+        public void ATaskWhoseLinkIsResetEndsInNetworkError()
+        {
+            AddObject("ATM26", 1);
+            var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            server.Start();
+            var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
+            var port = client.DestPort;
+            client.DestPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+            try
+            {
+                var task = AddWaitingFramesTask("ATM26", 1, DateTime.Now);
+                using (var peer = server.AcceptSocket())
+                {
+                    peer.Receive(new byte[1]);
+                    peer.LingerState = new System.Net.Sockets.LingerOption(true, 0);
+                }
+                Until(() => Task(t => t.TaskID == task.TaskID).Status == (int)TaskStatus.NetworkError);
+            }
+            finally
+            {
+                client.DestPort = port;
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void SettingsChangeTheArchivePeriodOfTheGrid()
         {
             AddObject("ATM23", 1);
