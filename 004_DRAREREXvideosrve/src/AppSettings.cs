@@ -241,12 +241,16 @@ namespace DRAREREX.videosrv_e
                 catch
                 {
                 }
+                finally
+                {
+                    dbCmd.Dispose();
+                }
 
                 var systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
-                // Empty string when SystemDrive is not set.
+                // Empty string when SystemDrive is not set. It holds "C:" alone, so the separator is added.
                 if (systemDrive == null)
                     return String.Empty;
-                return Path.Combine(systemDrive, WINDOWS_VIDEO_PLAYER_PATH);
+                return systemDrive + @"\" + WINDOWS_VIDEO_PLAYER_PATH;
             }
         }
 

@@ -50,6 +50,10 @@ namespace DRAREREX.Tests
             Assert.Equal(true, VideosrvRun.Get("AppSettings", "QueryEnable"));
             Assert.Equal(false, VideosrvRun.Get("AppSettings", "InstallTypeIsCSK"));
             Assert.Equal(1251, VideosrvRun.Get("AppSettings", "CurrCodePage"));
+            // no player in the registry nor in OBJ_VIDEOSRV_S: the one under the system drive's root
+            Environment.SetEnvironmentVariable("SystemDrive", "C:");
+            Assert.Equal(@"C:\Program Files\Windows Media Player\wmplayer.exe", VideosrvRun.Get("AppSettings", "WindowsMediaPlayerPath"));
+            Environment.SetEnvironmentVariable("SystemDrive", null);
         }
 
         [Fact]
