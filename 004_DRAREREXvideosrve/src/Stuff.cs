@@ -410,9 +410,11 @@ namespace DRAREREX.videosrv_e
       }
       catch (Exception exception)
       {
-        // Failures are logged and swallowed, so a report record can be lost silently. A failed
-        // SaveChanges leaves the added object pending on the shared context.
+        // Failures are logged and swallowed, so a report record can be lost silently. The unsaved
+        // record is detached, so it does not stay pending on the shared context.
         _log.Error("Can't write a log for Report:", exception);
+        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added).Where(e => e.Entity is operator_actions_info).ToList())
+          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
         return;
       }
     }
@@ -467,6 +469,9 @@ namespace DRAREREX.videosrv_e
       catch (Exception exception)
       {
         _log.Error("Can't write a data into lookup_info table:", exception);
+        // Unsaved changes are detached, so they do not stay pending on the shared context.
+        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added | System.Data.EntityState.Deleted | System.Data.EntityState.Modified).Where(e => e.Entity is lookup_info).ToList())
+          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
         return;
       }
     }

@@ -57,6 +57,16 @@ namespace DRAREREX.Tests
         }
 
         [Fact]
+        public void AReportRecordTheDatabaseRefusesDoesNotFailLaterSaves()
+        {
+            // a constraint of the database: one report record for this object
+            VideosrvRun.Context.ExecuteStoreCommand("CREATE UNIQUE INDEX IX_once ON operator_actions_info(ObjID) WHERE ObjID = 'ONCE'");
+            Stuff.LogForReport(1, "ONCE", DateTime.Now, DateTime.Now, "");
+            Stuff.LogForReport(1, "ONCE", DateTime.Now, DateTime.Now, "");
+            Assert.Equal("SAVED1", Atm(9104, "SAVED1", 1, 11).Terminal_id);
+        }
+
+        [Fact]
         public void ReverseStringFormatFindsThePlaceholdersValues()
         {
             Assert.Equal(new[] { "A [1]", "2" }, Stuff.ReverseStringFormat("{0} [{1}]", "A [1] [2]"));
