@@ -105,9 +105,8 @@ namespace DRAREREX.videosrv_e
     {
       // Find matchable token patterns
       var regex = new Regex(@"(?<!\{)\{([0-9]+).*?\}(?!})");
-      // Distinct is taken over the whole token text, so "{0}" and "{0:D2}" count as two arguments
-      // while two "{0}" tokens count as one.
-      return regex.Matches(pattern).Cast<Match>().Select(m => m.Value).Distinct().Count();
+      // Distinct is taken over the argument index, so "{0}" and "{0:D2}" count as one argument.
+      return regex.Matches(pattern).Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count();
     }
 
     #endregion
