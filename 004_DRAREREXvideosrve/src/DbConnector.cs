@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.EntityClient;
@@ -28,7 +29,7 @@ namespace DRAREREX.videosrv_e
 
         
         private readonly OleDbConnection _intellectDbConnection;
-        private readonly Dictionary<int, MonitorSSTVEntities> _monitorSstvContexts;
+        private readonly ConcurrentDictionary<int, MonitorSSTVEntities> _monitorSstvContexts;
         private readonly Dictionary<MonitorSSTVEntities, OleDbConnection> _monitorSstvDbConnections;
 
         [DllImport("CRYPTPWD.DLL")]
@@ -44,8 +45,8 @@ namespace DRAREREX.videosrv_e
         public static DbConnector Instance
         {
             // The first access blocks until both databases answer, because createDbConnector
-            // retries with no limit. The lazy creation here has no lock.
-            get { return _instance ?? (_instance = createDbConnector()); }
+            // retries with no limit. The lazy creation is locked, so all threads get one instance.
+            get { lock (typeof(DbConnector)) return _instance ?? (_instance = createDbConnector()); }
         }
 
         private DbConnector()
@@ -96,7 +97,7 @@ namespace DRAREREX.videosrv_e
                 var conStringBuilder = new OleDbConnectionStringBuilder(_intellectDbConnStr);
                 _intellectDbConnection = new OleDbConnection(conStringBuilder.ConnectionString);
             }
-            _monitorSstvContexts = new Dictionary<int, MonitorSSTVEntities>();
+            _monitorSstvContexts = new ConcurrentDictionary<int, MonitorSSTVEntities>();
             _monitorSstvDbConnections = new Dictionary<MonitorSSTVEntities, OleDbConnection>();
         }
 
@@ -126,13 +127,13 @@ namespace DRAREREX.videosrv_e
                 if(!_monitorSstvContexts.ContainsKey(tId))
                 {
                     // This is double-checked creation under a type-wide lock. The first
-                    // ContainsKey check and the read on the return line still touch the Dictionary
-                    // without the lock.
+                    // ContainsKey check and the read on the return line are outside the lock, on a
+                    // ConcurrentDictionary.
                     lock (typeof(DbConnector)) 
                     {
                         if (!_monitorSstvContexts.ContainsKey(tId))
                         {
-                            _monitorSstvContexts.Add(tId, createMonitorSstvContext());
+                            _monitorSstvContexts.TryAdd(tId, createMonitorSstvContext());
                         }
                     }
                 }
@@ -171,10 +172,15 @@ namespace DRAREREX.videosrv_e
         /// </summary>
         public static void ResetDbConnector()
         {
-            // The old instance is discarded without closing its connections. The call blocks until
-            // a new connection test succeeds.
-            _instance = null;
-            _instance = createDbConnector();
+            // The old instance's base software connection is closed; its contexts hold no open
+            // connection. The call blocks until a new connection test succeeds.
+            lock (typeof(DbConnector))
+            {
+                if (_instance != null)
+                    _instance._intellectDbConnection.Dispose();
+                _instance = null;
+                _instance = createDbConnector();
+            }
         }
 
         private static DbConnector createDbConnector()
