@@ -50,7 +50,7 @@ namespace DRAREREX.videosrv_e
             }
             AppSettings.Instance.DurationMax = newDurationMax;
 
-            AppSettings.Instance.ShowLastRecordsCount = int.Parse(cbArchTasksPeriod.Text);
+            AppSettings.Instance.ShowLastRecordsCount = cbArchTasksPeriod.SelectedIndex == 0 ? 0 : int.Parse(cbArchTasksPeriod.Text);
 
             DialogResult = DialogResult.OK;
             Close();
