@@ -105,9 +105,8 @@ namespace DRAREREX.videosrv_e
     {
       // Find matchable token patterns
       var regex = new Regex(@"(?<!\{)\{([0-9]+).*?\}(?!})");
-      // Distinct is taken over the whole token text, so "{0}" and "{0:D2}" count as two arguments
-      // while two "{0}" tokens count as one.
-      return regex.Matches(pattern).Cast<Match>().Select(m => m.Value).Distinct().Count();
+      // Distinct is taken over the argument index, so "{0}" and "{0:D2}" count as one argument.
+      return regex.Matches(pattern).Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count();
     }
 
     #endregion
@@ -410,9 +409,11 @@ namespace DRAREREX.videosrv_e
       }
       catch (Exception exception)
       {
-        // Failures are logged and swallowed, so a report record can be lost silently. A failed
-        // SaveChanges leaves the added object pending on the shared context.
+        // Failures are logged and swallowed, so a report record can be lost silently. The unsaved
+        // record is detached, so it does not stay pending on the shared context.
         _log.Error("Can't write a log for Report:", exception);
+        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added).Where(e => e.Entity is operator_actions_info).ToList())
+          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
         return;
       }
     }
@@ -467,6 +468,9 @@ namespace DRAREREX.videosrv_e
       catch (Exception exception)
       {
         _log.Error("Can't write a data into lookup_info table:", exception);
+        // Unsaved changes are detached, so they do not stay pending on the shared context.
+        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added | System.Data.EntityState.Deleted | System.Data.EntityState.Modified).Where(e => e.Entity is lookup_info).ToList())
+          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
         return;
       }
     }

@@ -50,6 +50,20 @@ namespace DRAREREX.Tests
             Assert.Equal(true, VideosrvRun.Get("AppSettings", "QueryEnable"));
             Assert.Equal(false, VideosrvRun.Get("AppSettings", "InstallTypeIsCSK"));
             Assert.Equal(1251, VideosrvRun.Get("AppSettings", "CurrCodePage"));
+            // no player in the registry nor in OBJ_VIDEOSRV_S: the one under the system drive's root
+            Environment.SetEnvironmentVariable("SystemDrive", "C:");
+            Assert.Equal(@"C:\Program Files\Windows Media Player\wmplayer.exe", VideosrvRun.Get("AppSettings", "WindowsMediaPlayerPath"));
+            Environment.SetEnvironmentVariable("SystemDrive", null);
+        }
+
+        [Fact]
+        public void AReportRecordTheDatabaseRefusesDoesNotFailLaterSaves()
+        {
+            // a constraint of the database: one report record for this object
+            VideosrvRun.Context.ExecuteStoreCommand("CREATE UNIQUE INDEX IX_once ON operator_actions_info(ObjID) WHERE ObjID = 'ONCE'");
+            Stuff.LogForReport(1, "ONCE", DateTime.Now, DateTime.Now, "");
+            Stuff.LogForReport(1, "ONCE", DateTime.Now, DateTime.Now, "");
+            Assert.Equal("SAVED1", Atm(9104, "SAVED1", 1, 11).Terminal_id);
         }
 
         [Fact]
