@@ -115,6 +115,22 @@ namespace DRAREREX.Tests
             context.SaveChanges();
         }
 
+        /// <summary>Runs <paramref name="action"/> with this workplace's video server at another local port.</summary>
+        private static void WithVideoServerAt(int port, Action action)
+        {
+            var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
+            var old = client.DestPort;
+            client.DestPort = port;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                client.DestPort = old;
+            }
+        }
+
         private DlTasks AddWaitingFramesTask(string atm, int frames, DateTime created)
         {
             var task = new DlTasks
@@ -199,10 +215,7 @@ namespace DRAREREX.Tests
             AddObject("ATM26", 1);
             var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             server.Start();
-            var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
-            var port = client.DestPort;
-            client.DestPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
-            try
+            WithVideoServerAt(((System.Net.IPEndPoint)server.LocalEndpoint).Port, () =>
             {
                 var task = AddWaitingFramesTask("ATM26", 1, DateTime.Now);
                 using (var peer = server.AcceptSocket())
@@ -211,12 +224,8 @@ namespace DRAREREX.Tests
                     peer.LingerState = new System.Net.Sockets.LingerOption(true, 0);
                 }
                 Until(() => Task(t => t.TaskID == task.TaskID).Status == (int)TaskStatus.NetworkError);
-            }
-            finally
-            {
-                client.DestPort = port;
-                server.Stop();
-            }
+            });
+            server.Stop();
         }
 
         [Fact]
@@ -283,17 +292,8 @@ namespace DRAREREX.Tests
             Assert.Contains(Context.lookup_info.ToList(), l => l.Info == "retained");
 
             // the video server unreachable: the search fails, its request goes to OutFail, the queue goes on
-            var client = Field<DlClients>(VideosrvRun.Get("AppSettings", "Instance"), "_thisClient");
-            var port = client.DestPort;
-            client.DestPort = VideosrvRun.FreePort();
-            try
-            {
-                Moved(Request("unreachable", "retained", 0, day.ToString("dd-MM-yyyy HH:mm:ss"), day.AddHours(23).ToString("dd-MM-yyyy HH:mm:ss")), "OutFail");
-            }
-            finally
-            {
-                client.DestPort = port;
-            }
+            WithVideoServerAt(VideosrvRun.FreePort(), () =>
+                Moved(Request("unreachable", "retained", 0, day.ToString("dd-MM-yyyy HH:mm:ss"), day.AddHours(23).ToString("dd-MM-yyyy HH:mm:ss")), "OutFail"));
 
             Moved(Request("faulty", "0", 99, day.ToString("dd-MM-yyyy HH:mm:ss")), "OutError");
             var log = File.ReadAllText(Path.Combine(Query, "In", "query_" + DateTime.Now.Month + ".log"));
