@@ -105,8 +105,12 @@ namespace DRAREREX.videosrv_e
         {
             try
             {
-                // A link the peer dropped, or one closed by an earlier Dispose, has nothing to shut down.
+                // A link closed by an earlier Dispose has nothing to shut down; one the peer dropped
+                // may refuse it.
                 if (_socket.Connected) _socket.Shutdown(SocketShutdown.Both);
+            }
+            catch (SocketException)
+            {
             }
             finally
             {
