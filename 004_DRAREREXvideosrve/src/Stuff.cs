@@ -372,8 +372,9 @@ namespace DRAREREX.videosrv_e
     {
       try
       {
-        // File.Move fails if the target already exists. That failure is logged as an error and not
-        // rethrown.
+        // A request under a name handled before replaces the earlier file, else it would stay behind
+        // and be taken again. A failed move is logged as an error and not rethrown.
+        File.Delete(Path.Combine(DirDest, fileName));
         File.Move(Path.Combine(DirSrc, fileName), Path.Combine(DirDest, fileName));
         LogEx(String.Format(@"{0} File moved into {1}", fileName, DirDest));
       }

@@ -279,6 +279,11 @@ namespace DRAREREX.Tests
             var task = Task(t => t.AtmID == "ATM25" && t.CameraTime == day.AddHours(8));
             Assert.Equal(new object[] { (int)TaskType.Video, (int)TaskStatus.Waiting, 120, 2, 6, new DateTime(2100, 1, 1) },
                 new object[] { task.Type, task.Status, task.Duration, task.CameraNum, task.CameraID, task.ShouldStartAt });
+            // a request under a name handled before: its file leaves In and Work, and it is taken once
+            var nine = day.AddHours(9);
+            string again = Request("plain", "0", 2, nine.ToString("dd-MM-yyyy HH:mm:ss"));
+            Until(() => !File.Exists(Path.Combine(Query, "In", again)) && !File.Exists(Path.Combine(Query, "In", "Work", again)));
+            Assert.Single(Context.DlTasks.Where(t => t.AtmID == "ATM25" && t.CameraTime == nine).ToList());
 
             File.WriteAllLines(_run.Journal, new[]
             {
