@@ -165,7 +165,12 @@ namespace DRAREREX.Stubs
             string folder = Path.Combine(VHost.ExportPath, video ? "AVI_REQ" : "OTHER", Environment.MachineName, q.CameraTime.ToString("MM_yyyy"));
             Directory.CreateDirectory(folder);
             if (video)
-                File.Move(temp, Path.Combine(folder, name(q.NumbATM.Trim(), camId, q.CameraTime, 0) + ".avi"));
+            {
+                // Повторный запрос того же ролика заменяет прежний
+                string avi = Path.Combine(folder, name(q.NumbATM.Trim(), camId, q.CameraTime, 0) + ".avi");
+                File.Delete(avi);
+                File.Move(temp, avi);
+            }
             else
             {
                 for (int i = 0; i < q.FramesCount; i++)
