@@ -249,7 +249,7 @@ namespace update_database
                         // The database must exist before the ALTER steps and before the script's
                         // leading USE. If the catalog name is empty, these steps are skipped, no USE
                         // is added and the script runs against the connection's default database.
-                        if (sqlBufferModified && !string.IsNullOrEmpty(initialCatalog))
+                        if (sqlBufferModified)
                         {
                             var s = string.Format("IF DB_ID (N'{0}') IS NULL CREATE DATABASE [{1}]", initialCatalog.Replace("'", "''"), quotedCatalog);
 				            using (var cmd = new OleDbCommand(s, con))
