@@ -413,8 +413,7 @@ namespace DRAREREX.videosrv_e
         // Failures are logged and swallowed, so a report record can be lost silently. The unsaved
         // record is detached, so it does not stay pending on the shared context.
         _log.Error("Can't write a log for Report:", exception);
-        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added).Where(e => e.Entity is operator_actions_info).ToList())
-          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
+        detachUnsaved<operator_actions_info>(System.Data.EntityState.Added);
         return;
       }
     }
@@ -470,10 +469,19 @@ namespace DRAREREX.videosrv_e
       {
         _log.Error("Can't write a data into lookup_info table:", exception);
         // Unsaved changes are detached, so they do not stay pending on the shared context.
-        foreach (var entry in DbConnector.Instance.MonitorSstvContext.ObjectStateManager.GetObjectStateEntries(System.Data.EntityState.Added | System.Data.EntityState.Deleted | System.Data.EntityState.Modified).Where(e => e.Entity is lookup_info).ToList())
-          DbConnector.Instance.MonitorSstvContext.Detach(entry.Entity);
+        detachUnsaved<lookup_info>(System.Data.EntityState.Added | System.Data.EntityState.Deleted | System.Data.EntityState.Modified);
         return;
       }
+    }
+
+    /// <summary>
+    /// отсоединяем несохранённые записи типа T от общего контекста
+    /// </summary>
+    private static void detachUnsaved<T>(System.Data.EntityState states)
+    {
+      var context = DbConnector.Instance.MonitorSstvContext;
+      foreach (var entry in context.ObjectStateManager.GetObjectStateEntries(states).Where(e => e.Entity is T).ToList())
+        context.Detach(entry.Entity);
     }
   }
 }
