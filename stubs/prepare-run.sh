@@ -5,13 +5,13 @@
 # and the cs.dll stand-in read, all pointing at this machine; it makes the folders those values
 # name under the run folder (RUN_ROOT, by default next to the registry), puts videosrv_e's
 # resources dll into the localization folder, and creates the two databases afresh with
-# update_database and the schema scripts in 004_DRAREREXvideosrve/sql/.
+# update_database and the schema scripts in DRAREREX.videosrv_e/sql/.
 set -euo pipefail
 REPO="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 [ -n "${MONO_REGISTRY_PATH:-}" ] || source "$REPO/stubs/env.sh"
 RUN_ROOT="${RUN_ROOT:-$(dirname "$MONO_REGISTRY_PATH")}"
-BIN="$REPO/004_DRAREREXvideosrve/bin/${CONFIGURATION:-Debug}/net48"
-UPDATE_DATABASE="$REPO/003_updatedatabase/bin/${CONFIGURATION:-Debug}/net48/update_database.exe"
+BIN="$REPO/DRAREREX.videosrv_e/bin/${CONFIGURATION:-Debug}/net48"
+UPDATE_DATABASE="$REPO/update_database/bin/${CONFIGURATION:-Debug}/net48/update_database.exe"
 INTELLECT="$RUN_ROOT/intellect" LANGUAGE=ru VHOST="$RUN_ROOT/vhost" EXPORT="$RUN_ROOT/export" QUERY="$RUN_ROOT/query"
 OLEDB="Provider=SQLOLEDB.1;Integrated Security=SSPI;Persist Security Info=False;Data Source=127.0.0.1"
 
@@ -41,6 +41,6 @@ Set(vhost, \"CodePage\", \"1251\");
 for db in "monitorsstv MonitorSSTV.sql" "data OBJ_VIDEOSRV_S.sql"; do
   set -- $db
   mono "$UPDATE_DATABASE" "$1" --delete >/dev/null 2>&1 || true
-  out=$(mono "$UPDATE_DATABASE" "$1" "$REPO/004_DRAREREXvideosrve/sql/$2" 2>&1) || { echo "$out" >&2; echo "update_database $1 $2 failed" >&2; exit 1; }
+  out=$(mono "$UPDATE_DATABASE" "$1" "$REPO/DRAREREX.videosrv_e/sql/$2" 2>&1) || { echo "$out" >&2; echo "update_database $1 $2 failed" >&2; exit 1; }
 done
 echo "Prepared: registry $MONO_REGISTRY_PATH, folders under $RUN_ROOT"

@@ -46,7 +46,7 @@ namespace DRAREREX.Tests
             using (var run = Installed())
             {
                 string lang = Path.Combine(run.Root, "intellect", "Languages", "en");
-                File.Copy(Path.Combine(ProgramRun.OutputOf("001_DRAREREX/src/ARMSelector"), "loc", "ARMSelector.resources.dll"), Path.Combine(lang, "ARMSelector.resources.dll"));
+                File.Copy(Path.Combine(ProgramRun.OutputOf("DRAREREX/ARMSelector"), "loc", "ARMSelector.resources.dll"), Path.Combine(lang, "ARMSelector.resources.dll"));
                 Assert.Equal("Default\nConfig_001 Config_001", Run(run, "loc"));
                 Assert.Equal("Config_001", run.LocalMachineValue(Env, "ActiveSetting"));
                 Assert.Equal("1", run.LocalMachineValue(Env, "Count"));

@@ -10,7 +10,7 @@ namespace DRAREREX.Tests
 {
     public class GetCodeTests
     {
-        private static string Exe => Path.Combine(ProgramRun.OutputOf("002_GetCode"), "GetCode.exe");
+        private static string Exe => Path.Combine(ProgramRun.OutputOf("GetCode"), "GetCode.exe");
 
         /// <summary>First five hex digits of MD5(MAC + fixed text + machine name), from this machine.</summary>
         private static string ExpectedCode()

@@ -13,9 +13,9 @@ namespace DRAREREX.Tests
     /// <summary>update_database.exe under mono on the SQL Server stand-in, and videosrv_e's model on the database it creates.</summary>
     public class UpdateDatabaseTests
     {
-        private static string Exe => Path.Combine(ProgramRun.OutputOf("003_updatedatabase"), "update_database.exe");
+        private static string Exe => Path.Combine(ProgramRun.OutputOf("update_database"), "update_database.exe");
         private static string Log => Path.ChangeExtension(Exe, "log");
-        private static string Schema => Path.Combine(ProgramRun.RepoRoot, "004_DRAREREXvideosrve", "sql", "MonitorSSTV.sql");
+        private static string Schema => Path.Combine(ProgramRun.RepoRoot, "DRAREREX.videosrv_e", "sql", "MonitorSSTV.sql");
 
         /// <summary>Stores the connection string <paramref name="name"/> where cs.dll reads it; returns the database file.</summary>
         private static string Seed(ProgramRun run, string name, string dataSource, string catalog)

@@ -14,7 +14,7 @@ namespace DRAREREX.Tests
     /// </summary>
     public class VideosrvStartTests
     {
-        private static string Exe => Path.Combine(ProgramRun.OutputOf("004_DRAREREXvideosrve"), "videosrv_e.exe");
+        private static string Exe => Path.Combine(ProgramRun.OutputOf("DRAREREX.videosrv_e"), "videosrv_e.exe");
 
         private sealed class App : IDisposable
         {
