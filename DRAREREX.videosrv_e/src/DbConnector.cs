@@ -25,7 +25,7 @@ namespace DRAREREX.videosrv_e
 
         //Строки соединения с БД
         private readonly string _intellectDbConnStr;
-        private readonly string _monitorSstvdbConnStr; 
+        private readonly string _monitorSstvDbConnStr; 
 
         
         private readonly OleDbConnection _intellectDbConnection;
@@ -58,22 +58,22 @@ namespace DRAREREX.videosrv_e
             var installType = DRAREREXRegInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\VHOST\\VHostService", "InstallType", string.Empty);
             if (installType.CompareTo("CSK") == 0 || installType.CompareTo("ARMCSK") == 0)
             {
-                _monitorSstvdbConnStr = DRAREREX.IIDK.DrarerexConnectionString.Get("monitorsstv");
-                if (string.IsNullOrEmpty(_monitorSstvdbConnStr))
+                _monitorSstvDbConnStr = DRAREREX.IIDK.DrarerexConnectionString.Get("monitorsstv");
+                if (string.IsNullOrEmpty(_monitorSstvDbConnStr))
                 {
                     throw new Exception("Can't read monitorsstv from registry");
                 }
             }
             else
             {
-                _monitorSstvdbConnStr = DRAREREXRegInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\MonitorSSTV", "MONCONNECT", string.Empty);
-                if (string.IsNullOrEmpty(_monitorSstvdbConnStr))
+                _monitorSstvDbConnStr = DRAREREXRegInfo.GetValueUsingFullPath("SOFTWARE\\BraviZa\\MonitorSSTV", "MONCONNECT", string.Empty);
+                if (string.IsNullOrEmpty(_monitorSstvDbConnStr))
                 {
                     throw new Exception("Can't read MonitorConnStr from registry");
                 }
                 try
                 {
-                    decrypts(ref _monitorSstvdbConnStr);
+                    decrypts(ref _monitorSstvDbConnStr);
                 }
                 catch (Exception ex)
                 {
@@ -89,7 +89,7 @@ namespace DRAREREX.videosrv_e
             if (string.IsNullOrEmpty(_intellectDbConnStr))
             {
                 //Если не получилось определить строку соединения с упр. программой, то берем её из строки с БД МС
-                var conStringBuilder = new OleDbConnectionStringBuilder(_monitorSstvdbConnStr);
+                var conStringBuilder = new OleDbConnectionStringBuilder(_monitorSstvDbConnStr);
                 _intellectDbConnection = new OleDbConnection(conStringBuilder.ConnectionString);
             }
             else
@@ -104,11 +104,11 @@ namespace DRAREREX.videosrv_e
         private MonitorSSTVEntities createMonitorSstvContext()
         {
             // This OleDb connection is never opened here; it is only stored alongside its context.
-            var monOledbConn = new OleDbConnection(_monitorSstvdbConnStr);
+            var monOledbConn = new OleDbConnection(_monitorSstvDbConnStr);
             var connStringBldr = new EntityConnectionStringBuilder();
             // Entity Framework runs over SqlClient, so the OleDb string is converted first.
             connStringBldr.Provider = "System.Data.SqlClient";
-            connStringBldr.ProviderConnectionString = DRAREREXConnectionStringUtils.Oledb2Sql(_monitorSstvdbConnStr);
+            connStringBldr.ProviderConnectionString = DRAREREXConnectionStringUtils.Oledb2Sql(_monitorSstvDbConnStr);
             connStringBldr.Metadata = "res://*/";
             var conn = new EntityConnection(connStringBldr.ToString());
             var context = new MonitorSSTVEntities(conn);
@@ -188,15 +188,15 @@ namespace DRAREREX.videosrv_e
             // This loop never gives up; it retries every 10 seconds until both databases respond.
             while (true)
             {
-                DbConnector newConn = new DbConnector();
-                if (!newConn.ConnectionIsOk())
+                DbConnector connector = new DbConnector();
+                if (!connector.ConnectionIsOk())
                 {
-                    newConn = null;
+                    connector = null;
                 }
                 else
                 {
                     Program.DisplayDbConnectionIsOk();
-                    return newConn;
+                    return connector;
                 }
                 System.Threading.Thread.Sleep(RECONNECT_TO_DB_SPIN_WAIT);
             }

@@ -298,7 +298,7 @@ namespace DRAREREX.videosrv_e
                 return;
             if (xml.titles == "0")
             {
-                addVideoTask(xml, xml.dt, xml.cam);
+                addVideoTask(xml, xml.dtBegin, xml.cam);
                 finishQuery(xml, AppSettings.Instance.QueryPathOutSuccess);
                 return;
             }
@@ -320,10 +320,10 @@ namespace DRAREREX.videosrv_e
             search.RunWorkerCompleted += searchWorker_RunWorkerCompleted;
             _queryWorker = search;
             Stuff.LogEx(String.Format("{0} Search of \"{1}\" from {2} to {3}", xml.fileNameXml, xml.titles,
-                xml.dt.ToString(Stuff.XmlDatetimeFormat), xml.dtEnd.ToString(Stuff.XmlDatetimeFormat)));
+                xml.dtBegin.ToString(Stuff.XmlDatetimeFormat), xml.dtEnd.ToString(Stuff.XmlDatetimeFormat)));
             search.RunWorkerAsync(new SearchRequest
             {
-                NumbATM = xml.objectId, SecureCode = AppSettings.Instance.SecureCode, DateFrom = xml.dt, DateTo = xml.dtEnd, Text = xml.titles
+                NumbATM = xml.objectId, SecureCode = AppSettings.Instance.SecureCode, DateFrom = xml.dtBegin, DateTo = xml.dtEnd, Text = xml.titles
             });
         }
 
@@ -337,7 +337,7 @@ namespace DRAREREX.videosrv_e
             var search = (SearchWorker)sender;
             var xml = search._xmlSettings;
             search.Dispose();
-            if (e.Error != null || e.Cancelled || !(e.Result is DataResponse) || ((DataResponse)e.Result).RespCode != 0)
+            if (e.Error != null || e.Cancelled || !(e.Result is DataResponse) || ((DataResponse)e.Result).RespCode != ResponseCode.RESULT_SUCCESS)
             {
                 searchFailed(xml, e.Error != null ? e.Error.Message : e.Cancelled ? Resources.MES_SEARCH_CANCELLED
                     : e.Result is DataResponse ? ResponseCodeHelper.DecodeResponseCode(((DataResponse)e.Result).RespCode) : e.Result);
@@ -353,7 +353,7 @@ namespace DRAREREX.videosrv_e
                 addVideoTask(xml, DateTime.ParseExact(f[0], Stuff.VHostDatetimeFormat, CultureInfo.InvariantCulture), xml.cam != 0 ? xml.cam : cam);
             }
             if (!found.Any() && xml.onlyWithTitles == 0)
-                addVideoTask(xml, xml.dt, xml.cam);
+                addVideoTask(xml, xml.dtBegin, xml.cam);
             Stuff.SaveInfoAboutTitle(xml.titles, _titles);
             finishQuery(xml, AppSettings.Instance.QueryPathOutSuccess);
         }

@@ -15,7 +15,7 @@ namespace DRAREREX.videosrv_e {
         private const int BACK_SPACE_VALUE = 8;
         private string _lookUpValue = "";
         private const string DEFAULT_SORT_FIELD = "Name";
-        private bool _sortOrder;
+        private bool _sortAscending;
 
         private readonly Color _cantLoadVideoFromColorGrid = Color.FromArgb(0xff, 0xd2, 0xd2);
         private readonly Color _cantLoadVideoFromColorLegend = Color.FromArgb(0xff, 0x32, 0x32);
@@ -75,7 +75,7 @@ namespace DRAREREX.videosrv_e {
             // A new sort field always starts ascending, and clicking the same field again flips
             // the order. On the first call "Name" matches the initial field and the flag is false,
             // so the list opens ascending by name.
-            _sortOrder = sortField != _sortField || !_sortOrder;
+            _sortAscending = sortField != _sortField || !_sortAscending;
             _sortField = sortField;
 
             // Collects the Terminal_id of every terminal referenced by atm_ignore through ac_id.
@@ -97,7 +97,7 @@ namespace DRAREREX.videosrv_e {
                     .Join(DbConnector.Instance.MonitorSstvContext.atm_list, c => c, r => r.ao_id, (c, r) => r.Terminal_id).ToList();
                 // Any column other than Name sorts by Terminal_id. The flag being true means
                 // ascending.
-                dgvObjectList.DataSource = !_sortOrder ? DbConnector.Instance.MonitorSstvContext.atm_list
+                dgvObjectList.DataSource = !_sortAscending ? DbConnector.Instance.MonitorSstvContext.atm_list
                         .Where(r => filtrByOwners.Contains(r.Terminal_id) &&
                             !filtrByIgnore.Contains(r.Terminal_id) &&
                             !filtrByCSK.Contains(r.Terminal_id)).OrderByDescending(r => sortField == DEFAULT_SORT_FIELD ? r.Name : r.Terminal_id).ToList()
@@ -106,7 +106,7 @@ namespace DRAREREX.videosrv_e {
                             !filtrByIgnore.Contains(r.Terminal_id) &&
                             !filtrByCSK.Contains(r.Terminal_id)).OrderBy(r => sortField == DEFAULT_SORT_FIELD ? r.Name : r.Terminal_id).ToList();
             } else {
-                dgvObjectList.DataSource = !_sortOrder ? DbConnector.Instance.MonitorSstvContext.atm_list
+                dgvObjectList.DataSource = !_sortAscending ? DbConnector.Instance.MonitorSstvContext.atm_list
                     .Where(r => !filtrByIgnore.Contains(r.Terminal_id) && !filtrByCSK.Contains(r.Terminal_id)).OrderByDescending(r => sortField == DEFAULT_SORT_FIELD ? r.Name : r.Terminal_id).ToList()
                     : DbConnector.Instance.MonitorSstvContext.atm_list
                     .Where(r => !filtrByIgnore.Contains(r.Terminal_id) && !filtrByCSK.Contains(r.Terminal_id)).OrderBy(r => sortField == DEFAULT_SORT_FIELD ? r.Name : r.Terminal_id).ToList();
@@ -128,7 +128,7 @@ namespace DRAREREX.videosrv_e {
         private void selectObject(string id) {
             var row = dgvObjectList.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells["Terminal_id"].Value.ToString() == id);
             if (row != null) {
-                dgvObjectList.CurrentCell = dgvObjectList.Rows[row.Index].Cells[3];
+                dgvObjectList.CurrentCell = row.Cells[3];
                 row.Selected = true;
             }
         }
@@ -141,9 +141,9 @@ namespace DRAREREX.videosrv_e {
             using (var form = new ObjectSelectForm(selectedObject)) {
                 var result = form.ShowDialog();
                 if (result == DialogResult.OK && form.dgvObjectList.SelectedRows.Count > 0) {
-                    var myRow = form.dgvObjectList.SelectedRows[0].DataBoundItem as atm_list;
-                    if (myRow != null) {
-                        return myRow;
+                    var atm = form.dgvObjectList.SelectedRows[0].DataBoundItem as atm_list;
+                    if (atm != null) {
+                        return atm;
                     }
                 }
                 return null;
@@ -244,7 +244,7 @@ namespace DRAREREX.videosrv_e {
                         .OrderBy(id => id.Cells[nCulumn].Value).First();
                     if (result != null) {
                         _lookUpValue = currLookUp;
-                        grid.CurrentCell = grid.Rows[result.Index].Cells[nCulumn];
+                        grid.CurrentCell = result.Cells[nCulumn];
                         result.Selected = true;
                     }
                 } catch (Exception) {

@@ -53,8 +53,7 @@ namespace DRAREREX.videosrv_e
                                 , files[0].Name
                                 , AppSettings.Instance.QueryPathIn), false);
 
-                _xmlSettings.fileNameXml = string.Format("{0}",
-                                                 files[0].Name);
+                _xmlSettings.fileNameXml = files[0].Name;
 
                 // The file is moved out of the inbox before parsing, so a later scan cannot pick
                 // up the same request again, even if parsing throws.
@@ -133,7 +132,7 @@ namespace DRAREREX.videosrv_e
 
                         Stuff.LogEx(string.Format("{0} *** DateTimeBegin={1}"
                             , _xmlSettings.fileNameXml
-                            , _xmlSettings.dt.ToString(Stuff.XmlDatetimeFormat)), false);
+                            , _xmlSettings.dtBegin.ToString(Stuff.XmlDatetimeFormat)), false);
 
                         // "0" in Titles means no end date is needed, so DateTimeEnd is neither
                         // parsed nor logged.
@@ -165,12 +164,12 @@ namespace DRAREREX.videosrv_e
         
         private string GetStringParam(XmlNode root, string ParamName)
         {
-            XmlNode module = root.SelectSingleNode(ParamName);
+            XmlNode node = root.SelectSingleNode(ParamName);
 
-            if (module == null)
+            if (node == null)
                 return "";
 
-            return module.InnerText;
+            return node.InnerText;
         }
 
         /// <summary>
@@ -264,7 +263,7 @@ namespace DRAREREX.videosrv_e
                                             , Stuff.XmlDatetimeFormat
                                             , CultureInfo.InvariantCulture
                                             , DateTimeStyles.None
-                                            , out _xmlSettings.dt))
+                                            , out _xmlSettings.dtBegin))
             {
                 Stuff.LogEx(string.Format("{0} The parameter \"DateTimeBegin\" is incorrect ({1})"
                                 , _xmlSettings.fileNameXml
@@ -311,7 +310,7 @@ namespace DRAREREX.videosrv_e
                 }
 
                 //проверка на то, что дата начала просмотра < даты окончания
-                if (_xmlSettings.dt > _xmlSettings.dtEnd)
+                if (_xmlSettings.dtBegin > _xmlSettings.dtEnd)
                 {
                     Stuff.LogEx(string.Format("{0} The parameter \"DateTimeBegin\" > \"DateTimeEnd\" "
                                 , _xmlSettings.fileNameXml), true);

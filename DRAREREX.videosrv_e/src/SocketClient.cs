@@ -147,23 +147,23 @@ namespace DRAREREX.videosrv_e
         // returns actual number of bytes read, zero means failure
         private int read(byte[] buffer)
         {
-            int bytesWritten = 0;
+            int bytesRead = 0;
 
             try
             {
                 // A single Receive call can return fewer bytes than the buffer length, so the loop
                 // reads on until the buffer is full or the peer closes the connection.
                 int len;
-                while (bytesWritten < buffer.Length && (len = _socket.Receive(buffer, bytesWritten, buffer.Length - bytesWritten, 0)) > 0)
-                    bytesWritten += len;
-                return bytesWritten;
+                while (bytesRead < buffer.Length && (len = _socket.Receive(buffer, bytesRead, buffer.Length - bytesRead, 0)) > 0)
+                    bytesRead += len;
+                return bytesRead;
             }
             catch (Exception ex)
             { // Fail.
                 var soex = ex as SocketException;
                 // 10060 is the Winsock receive timeout (Mono reports 10035). It gives the bytes read so
                 // far instead of an exception.
-                if (soex != null && (soex.ErrorCode == 10060 || soex.ErrorCode == 10035)) return bytesWritten;
+                if (soex != null && (soex.ErrorCode == 10060 || soex.ErrorCode == 10035)) return bytesRead;
                 _log.Error("Can't read data from socket", ex);
                 throw new VideosrvLinkException(DRAREREX.videosrv_e.Properties.Resources.MES_CANT_RECEIVE_VIDEOSRV, ex, _endPoint);
             }

@@ -201,13 +201,13 @@ namespace DRAREREX.videosrv_e
       // cut to CamCnt, taking the lowest CamNumber first.
       if (_camInfos.Count() >= _atm.CamCnt)
       {
-        var f = 0;
+        var added = 0;
         foreach (var _camInfo in _camInfos)
         {
           // A CamID of 0 with a CamIDstr present means the id is shown as text.
           var _camID = (_camInfo.CamID == 0 && _camInfo.CamIDstr != null) ? _camInfo.CamIDstr : _camInfo.CamID.ToString();
           _res.Add(string.Format(CAMERA_NUMBER_CAPTION, _camInfo.CamName, _camID));
-          if (++f >= _atm.CamCnt)
+          if (++added >= _atm.CamCnt)
           {
             break;
           }

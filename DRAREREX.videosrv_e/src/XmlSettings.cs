@@ -14,7 +14,7 @@ namespace DRAREREX.videosrv_e
         public int cam;
         public int onlyWithTitles;
         public int downloadSpeed;
-        public DateTime dt;
+        public DateTime dtBegin;
         public DateTime dtEnd;
         public DateTime dtExec;
 
@@ -33,7 +33,7 @@ namespace DRAREREX.videosrv_e
                                 cam             = cam,
                                 onlyWithTitles  = onlyWithTitles,
                                 downloadSpeed   = downloadSpeed,
-                                dt              = dt,
+                                dtBegin         = dtBegin,
                                 dtEnd           = dtEnd,
                                 dtExec          = dtExec
                             };

@@ -144,7 +144,7 @@ namespace DRAREREX.Tests
             string log = File.ReadAllText(Path.Combine(Root, "query", "In", "query_" + DateTime.Now.Month + ".log"));
             Assert.Contains(name + " " + logged, log);
             if (result == 0)
-                Assert.Equal(new DateTime(2024, 2, 1, 10, 0, 0), worker._xmlSettings.dt);
+                Assert.Equal(new DateTime(2024, 2, 1, 10, 0, 0), worker._xmlSettings.dtBegin);
         }
     }
 }

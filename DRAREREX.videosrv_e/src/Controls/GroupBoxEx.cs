@@ -43,34 +43,34 @@ namespace DRAREREX.videosrv_e.Controls
 
         protected override void OnPaint(PaintEventArgs pe)
         {
-            Size headerText = TextRenderer.MeasureText(Text, Font);
+            Size headerTextSize = TextRenderer.MeasureText(Text, Font);
 
             // Caption starts at x=11 and is centred vertically on the top line. For example,
             // thickness 1 and text height 13 give y = 10 + 0 - 6 = 4.
-            var headerBounds = new Point(
+            var headerLocation = new Point(
                     11,
-                    MIN_TOP_PADDING + BorderThickness / 2 - headerText.Height / 2
+                    MIN_TOP_PADDING + BorderThickness / 2 - headerTextSize.Height / 2
                 );
 
             // The polyline runs left along the top, down the left side, across the bottom, up the
             // right side, then back along the top to stop one interval after the caption.
             var boundedLines = new [] { 
-                new Point(headerBounds.X - HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness),
+                new Point(headerLocation.X - HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness),
                 new Point(MIN_PADDING + BorderThickness, MIN_TOP_PADDING + BorderThickness),
                 new Point(MIN_PADDING + BorderThickness, Height - MIN_PADDING - BorderThickness),
                 new Point(Width - MIN_PADDING - BorderThickness, Height - MIN_PADDING - BorderThickness),
                 new Point(Width - MIN_PADDING - BorderThickness, MIN_TOP_PADDING + BorderThickness),
-                new Point(headerBounds.X + headerText.Width + HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness)
+                new Point(headerLocation.X + headerTextSize.Width + HEADER_INTERVAL, MIN_TOP_PADDING + BorderThickness)
             };
 
             using (var pen = new Pen(BorderColor, BorderThickness))
                 pe.Graphics.DrawLines(pen, boundedLines);
 
             var headerTextBounds = new Rectangle(
-                headerBounds.X,
-                headerBounds.Y,
-                headerText.Width,
-                headerText.Height
+                headerLocation.X,
+                headerLocation.Y,
+                headerTextSize.Width,
+                headerTextSize.Height
                 );
         
             TextRenderer.DrawText(pe.Graphics, Text, Font, headerTextBounds, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);

@@ -72,8 +72,8 @@ namespace DRAREREX.videosrv_e.Controls
                 using (var brush = new SolidBrush(PointForeColor))
                     pe.Graphics.FillEllipse(brush, 5, Height / 2 - 1, 3, 3);
             }
-            Size radioButtonText = TextRenderer.MeasureText(Text, Font);
-            TextRenderer.DrawText(pe.Graphics, Text, Font, new Point(14, Height / 2 - radioButtonText.Height / 2), ForeColor, TextFormatFlags.Default);
+            Size textSize = TextRenderer.MeasureText(Text, Font);
+            TextRenderer.DrawText(pe.Graphics, Text, Font, new Point(14, Height / 2 - textSize.Height / 2), ForeColor, TextFormatFlags.Default);
         }
     }
 }

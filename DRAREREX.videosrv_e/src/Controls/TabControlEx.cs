@@ -98,8 +98,8 @@ namespace  DRAREREX.videosrv_e.Controls
 
             // DisplayRectangle is the page area inside the frame. Inflating it by the 3D border
             // width puts the border at the frame edge.
-            int tabWidth = SystemInformation.Border3DSize.Width;
-            tabRectangle.Inflate(tabWidth, tabWidth);
+            int borderWidth = SystemInformation.Border3DSize.Width;
+            tabRectangle.Inflate(borderWidth, borderWidth);
 
             using (var borderPen = new Pen(BorderColor))
                 g.DrawRectangle(borderPen, tabRectangle);
@@ -117,7 +117,7 @@ namespace  DRAREREX.videosrv_e.Controls
         internal void DrawTab(Graphics g, TabPage tabPage, int nIndex)
         {
             Rectangle tabBounds = GetTabRect(nIndex);
-            RectangleF tabTextArea = (RectangleF)GetTabRect(nIndex);
+            RectangleF tabTextArea = GetTabRect(nIndex);
 
             bool isSelected = (SelectedIndex == nIndex);
 
