@@ -87,7 +87,7 @@ namespace DRAREREX.videosrv_e
         public static string GetFilename(DlTasks task, DownloadTempFileType fileType)
         {
             // The extension depends on the purpose of the temporary file. An Unpacking file whose
-            // task type is neither 1 nor 2 gets no extension.
+            // task type is neither Video nor Frames gets no extension.
             string ext = string.Empty;
             switch (fileType)
             {
@@ -97,10 +97,10 @@ namespace DRAREREX.videosrv_e
                 case DownloadTempFileType.Unpacking:
                     switch (task.Type)
                     {
-                        case 1:
+                        case (int)TaskType.Video:
                             ext = TEMP_LOADED_FILE_EXTENSION_VIDEO;
                             break;
-                        case 2:
+                        case (int)TaskType.Frames:
                             ext = TEMP_LOADED_FILE_EXTENSION_FRAMES;
                             break;
                     }
@@ -133,20 +133,20 @@ namespace DRAREREX.videosrv_e
         /// <param name="task">заявка</param>
         public static IEnumerable<string> GetFramesFilenames(DlTasks task)
         {
-            // The result is empty for any task that is not a frames task (type 2) and when
+            // The result is empty for any task that is not a frames task and when
             // FramesCount is 0.
             var ret = new List<string>();
-            if (task.Type == 2)
+            if (task.Type == (int)TaskType.Frames)
             {
                 for (int i = 0; i < task.FramesCount; i++)
                 {
                     // The offset of frame i is FramesDistance*i milliseconds, and a null distance
                     // gives 0. Example: a distance of 200 makes frame 3 at +600 ms. If the offset
                     // passes midnight, TimeOfDay.Add goes past 24h and hh then wraps.
-                    var timeStampStore =
+                    var frameOffset =
                         new TimeSpan(0, 0, 0, 0, task.FramesDistance.GetValueOrDefault() * i);
                     var filename =
-                    string.Format(DEST_FILENAME_FRAMES, task.AtmID.Trim(), task.CameraID, task.CameraTime.Date, task.CameraTime.TimeOfDay.Add(timeStampStore));
+                    string.Format(DEST_FILENAME_FRAMES, task.AtmID.Trim(), task.CameraID, task.CameraTime.Date, task.CameraTime.TimeOfDay.Add(frameOffset));
                     ret.Add(filename);
                 }
             }

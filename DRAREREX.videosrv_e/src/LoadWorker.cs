@@ -198,10 +198,9 @@ namespace DRAREREX.videosrv_e
                 if (!_fastCancelMode) {
                     // _answer is a struct, so Marshal.SizeOf gives the fixed reply length even
                     // before any reply has been parsed.
-                    byte[] bytesAnswer = new Byte[Marshal.SizeOf(_answer)];
                     // Waits up to 30000 ms. A null result means no reply came in time, and the
                     // task still ends with newStatus.
-                    bytesAnswer = _vhostClient.ReceiveMessage(bytesAnswer.Length, STOP_TASK_TIMEOUT * 1000);
+                    byte[] bytesAnswer = _vhostClient.ReceiveMessage(Marshal.SizeOf(_answer), STOP_TASK_TIMEOUT * 1000);
 
                     if (bytesAnswer != null) {
                         _answer = DataResponse.Parse(bytesAnswer);
@@ -364,13 +363,13 @@ namespace DRAREREX.videosrv_e
             // Имя папки:
             // /media/drareRexDownload/AVI_REQ/<HOST_NAME>/<month>_<year>/<atm_id>_<cam_id>_<day>_<month>_<year>_<time>
             if (dlTask.Type == (int)DownloadQueryType.Request) {
-                folders.Add(String.Format("{0}\\AVI_REQ\\{1}\\{2:MM}_{2:yyyy}\\{3}_{4}_{2:ddMMyy}_{5:hhmmssfff}", AppSettings.Instance.DownloadPath, Environment.MachineName,
+                folders.Add(String.Format(DownloadTaskHelper.DEST_PATH_VIDEO_PATTERN, AppSettings.Instance.DownloadPath, Environment.MachineName,
                         dlTask.CameraTime.Date, dlTask.AtmID.Trim(), dlTask.CameraID, dlTask.CameraTime.TimeOfDay));
             }
             else if (dlTask.Type == (int)DownloadQueryType.Frame) {
                 // Для кадров - для обоих типов
                 foreach (String folder in DownloadTaskHelper.FramesDestinationSubfolders) {
-                    folders.Add(String.Format("{0}\\{1}\\{2}\\{3:MM}_{3:yyyy}", AppSettings.Instance.DownloadPath, folder,
+                    folders.Add(String.Format(DownloadTaskHelper.DEST_PATH_FRAMES_PATTERN, AppSettings.Instance.DownloadPath, folder,
                                                          Environment.MachineName, dlTask.CameraTime.Date));
                 }
             }
@@ -379,7 +378,7 @@ namespace DRAREREX.videosrv_e
             }
             _log.Debug("Renamed temp file would be named: " + finalFilename);
 
-            bool areFramesFilename;
+            bool allFramesExist;
             // Loops until one candidate folder is confirmed. With no candidate folders it returns
             // true at once, leaving _unpackedPath empty.
             while (folders.Any() && _unpackedPath == string.Empty) {
@@ -395,7 +394,7 @@ namespace DRAREREX.videosrv_e
                         foreach (string folder in folders) {
                             // A video request counts as unpacked when either the folder or a file
                             // of the same name with .avi appended exists.
-                            if (Directory.Exists(folder) || File.Exists(folder + ".avi")) {
+                            if (Directory.Exists(folder) || File.Exists(folder + DownloadTaskHelper.DEST_FILE_VIDEO_EXTENSION)) {
                                 _unpackedPath = folder;
                                 ReportProgress(PROGRESS_DONE);
                                 break;
@@ -404,14 +403,14 @@ namespace DRAREREX.videosrv_e
                     }
                     else if (dlTask.Type == (int)DownloadQueryType.Frame) {
                         foreach (string folder in folders) {
-                            areFramesFilename = true;
+                            allFramesExist = true;
                             foreach (string framesFilename in DownloadTaskHelper.GetFramesFilenames(dlTask)) {
                                 // Every expected frame file has to be present in the same folder
                                 // before that folder is accepted.
-                                areFramesFilename = areFramesFilename && File.Exists(Path.Combine(folder, framesFilename));
+                                allFramesExist = allFramesExist && File.Exists(Path.Combine(folder, framesFilename));
                             }
                             // Все файлы нужно закопировать
-                            if (areFramesFilename) {
+                            if (allFramesExist) {
                                 _unpackedPath = folder;
                                 ReportProgress(PROGRESS_DONE);
                                 break;
@@ -505,13 +504,13 @@ namespace DRAREREX.videosrv_e
                     _downloadFileTimer.Stop();
                     _downloadFileTimer.Start();
                 }
-                double timeL = sw.Elapsed.TotalSeconds;
-                if (timeL > 1) {
+                double elapsedSeconds = sw.Elapsed.TotalSeconds;
+                if (elapsedSeconds > 1) {
                     sw.Restart();
                     // The average over the last interval of more than 1 s. For example, 300 KiB
                     // over 1.5 s gives 200.0.
-                    double progress = Math.Round((totalLoaded/timeL), 1);
-                    dlTask.DownloadSpeed = (progress > 0 ? progress : 0);
+                    double speed = Math.Round((totalLoaded/elapsedSeconds), 1);
+                    dlTask.DownloadSpeed = (speed > 0 ? speed : 0);
                     totalLoaded = 0;
                 }
                 _loaded = current;

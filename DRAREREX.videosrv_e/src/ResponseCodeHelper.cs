@@ -13,35 +13,35 @@ namespace DRAREREX.videosrv_e
         {
             switch (code)
             {
-                case (int)ResponseCode.RESULT_SUCCESS:
+                case ResponseCode.RESULT_SUCCESS:
                     return Properties.Resources.RC_SUCCESS;
-                case (int)ResponseCode.RESULT_ERROR_SIZE:
+                case ResponseCode.RESULT_ERROR_SIZE:
                     return Properties.Resources.RC_SIZE;
-                case (int)ResponseCode.RESULT_ERROR_OBJECT_NOTEXIST:
+                case ResponseCode.RESULT_ERROR_OBJECT_NOTEXIST:
                     return Properties.Resources.RC_OBJECT_NOTEXIST;
-                case (int)ResponseCode.RESULT_ERROR_OBJECT_OFFLINE:
+                case ResponseCode.RESULT_ERROR_OBJECT_OFFLINE:
                     return Properties.Resources.RC_OBJECT_OFFLINE;
-                case (int)ResponseCode.RESULT_ERROR_PORT_TOUT:
+                case ResponseCode.RESULT_ERROR_PORT_TOUT:
                     return Properties.Resources.RC_PORT_TOUT;
-                case (int)ResponseCode.RESULT_ERROR_SENDIP:
+                case ResponseCode.RESULT_ERROR_SENDIP:
                     return Properties.Resources.RC_SENDIP_FAIL;
-                case (int)ResponseCode.RES_ERROR_CHANNEL_BUSY:
+                case ResponseCode.RES_ERROR_CHANNEL_BUSY:
                     return Properties.Resources.RC_CHANNEL_BUSY;
-                case (int)ResponseCode.RESULT_ERROR_WAITING:
+                case ResponseCode.RESULT_ERROR_WAITING:
                     return Properties.Resources.RC_WAITING;
-                case (int)ResponseCode.RESULT_ERROR_LVOS_OFFLINE:
+                case ResponseCode.RESULT_ERROR_LVOS_OFFLINE:
                     return Properties.Resources.RC_LVOS_OFFLINE;
-                case (int)ResponseCode.RESULT_ERROR_EXPORT_FAILED:
+                case ResponseCode.RESULT_ERROR_EXPORT_FAILED:
                     return Properties.Resources.RC_EXPORT_FAILED;
-                case (int)ResponseCode.RESULT_ERROR_SEEK_FAIL:
+                case ResponseCode.RESULT_ERROR_SEEK_FAIL:
                     return Properties.Resources.RC_SEEK_FAIL;
-                case (int)ResponseCode.RESULT_FINANCIAL_WAIT:
+                case ResponseCode.RESULT_FINANCIAL_WAIT:
                     return Properties.Resources.RC_FINANCIAL_WAIT;
-                case (int)ResponseCode.RESULT_ERROR_STOPCONFIRM:
+                case ResponseCode.RESULT_ERROR_STOPCONFIRM:
                     return Properties.Resources.RC_STOP_CONFIRM;
-                case (int)ResponseCode.RESULT_WPLACE_NO_LIICENSE:
+                case ResponseCode.RESULT_WPLACE_NO_LIICENSE:
                     return Properties.Resources.RC_WPLACE_NO_LIC;
-                case (int)ResponseCode.RESULT_TOOMANY_WPLACES:
+                case ResponseCode.RESULT_TOOMANY_WPLACES:
                     return Properties.Resources.RC_TOOMANY_WPLACE;
                 default:
                     // Several returned texts hold {0} style placeholders, and RC_UNKNOWN_VALUE is

@@ -160,7 +160,7 @@ namespace DRAREREX.videosrv_e
         /// </summary>
         private bool receiveAnswer(ref DoWorkEventArgs e)
         {
-            bool repKnowInside = false;
+            bool alreadyWaiting = false;
             byte[] buffer;
             _timeoutTimer.Start();
             do
@@ -179,15 +179,15 @@ namespace DRAREREX.videosrv_e
                 _answer = DataResponse.Parse(buffer);
 
                 // Looks like our videosrv_e sometimes receives answer twice. Will ignore further occurences.
-                if (_answer.RespCode != 9 || !repKnowInside)
+                if (_answer.RespCode != ResponseCode.RESULT_ERROR_WAITING || !alreadyWaiting)
                 {
                     _log.Debug(string.Format("Received answer [{0}]: {1}", ResponseCodeHelper.DecodeResponseCode(_answer.RespCode), _answer));
                     _log.Debug(string.Format("Received message:\n{0}", Stuff.HexDump(buffer, 16)));
-                    repKnowInside = (_answer.RespCode == 9);
+                    alreadyWaiting = (_answer.RespCode == ResponseCode.RESULT_ERROR_WAITING);
                 }
-            } while (buffer == null || _answer.RespCode == 9);
+            } while (buffer == null || _answer.RespCode == ResponseCode.RESULT_ERROR_WAITING);
             _timeoutTimer.Stop();
-            if (_answer.RespCode != 0)
+            if (_answer.RespCode != ResponseCode.RESULT_SUCCESS)
             {
                 _log.Debug(ResponseCodeHelper.DecodeResponseCode(_answer.RespCode));
                 e.Result = _answer;

@@ -123,14 +123,14 @@ namespace DRAREREX.videosrv_e
             // flag and returns early.
             _isFormValid = true;
 
-            var cameraData = Stuff.ReverseStringFormat("{0} [{1}]", cbCamera.Text, true).ToList();
+            var cameraData = Stuff.ReverseStringFormat(Stuff.CAMERA_NUMBER_CAPTION, cbCamera.Text, true).ToList();
             // cameraId stays 0 when the bracketed part is "?", which marks a placeholder item. It
             // also stays 0 when the list is empty, because then the empty text fails the parse and
             // an error is shown.
             int cameraId = 0;
 
             // there may be camera without id if item is a placeholder 
-            if (cameraData.Count < Stuff.GetFormatPatternArgsCount("{0} [{1}]") ||
+            if (cameraData.Count < Stuff.GetFormatPatternArgsCount(Stuff.CAMERA_NUMBER_CAPTION) ||
                 !(int.TryParse(cameraData.Last(), out cameraId) || cameraData.Last()=="?"))
             {
                 _log.Error("Can't parse camera details: " + cbCamera.Text);
@@ -219,8 +219,6 @@ namespace DRAREREX.videosrv_e
 		/// </summary>
 		protected bool canCreateTask()
 		{
-			const bool ok = true;
-
 			var r = from s in DbConnector.Instance.MonitorSstvContext.DlTasks
 					where 
 					s.AtmID == _atmId &&
@@ -235,10 +233,10 @@ namespace DRAREREX.videosrv_e
 				_log.Error(string.Format("User can't create more than one tasks at a time at one CameraTime, time is: {0}, atm: {1}", _newTask.CameraTime, _atmId));
                 MsgDlgForm.Instance.ShowError(Resources.MES_CANT_DUPLICATE_TASKS);
 
-				return !ok;
+				return false;
 			}
 
-			return ok;
+			return true;
 		}
 
 		/// <summary>
@@ -249,20 +247,20 @@ namespace DRAREREX.videosrv_e
 		{
         	// The flag stays true only while no item matches the name exactly. Then the first part
         	// parsed from the name is tried as a camera number.
-        	bool isByNameFound = true;
+        	bool notFoundByName = true;
 			// Every item must be a string, or this cast throws.
 			foreach (string item in cbCamera.Items)
 				if (item.CompareTo(cameraName) == 0)
 				{
 					// In a DropDownList combo, setting Text selects the item with that text.
 					cbCamera.Text = item;
-					isByNameFound = false;
+					notFoundByName = false;
 					break;
 				}
 
-			if (isByNameFound)
+			if (notFoundByName)
 			{
-				var t = Stuff.ReverseStringFormat("{0} [{1}]", cameraName, false).ToList();
+				var t = Stuff.ReverseStringFormat(Stuff.CAMERA_NUMBER_CAPTION, cameraName, false).ToList();
 
 				if (t.Any())
 				{
@@ -282,7 +280,7 @@ namespace DRAREREX.videosrv_e
 		{
 			foreach (string item in cbCamera.Items)
 			{
-				var t = Stuff.ReverseStringFormat("{0} [{1}]", item, false).ToList();
+				var t = Stuff.ReverseStringFormat(Stuff.CAMERA_NUMBER_CAPTION, item, false).ToList();
 				int k;
 
 				if (t.Any())
