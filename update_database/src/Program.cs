@@ -220,9 +220,8 @@ namespace update_database
                     string[] lines = File.ReadAllLines(file);
                     foreach (string line in lines)
                     {
-                        string cmd = line;
-                        if (cmd != string.Empty)
-                            sqlBuffer += cmd + Environment.NewLine;
+                        if (line != string.Empty)
+                            sqlBuffer += line + Environment.NewLine;
                     }
 
 // Select our database at the beginning
