@@ -136,7 +136,7 @@ namespace DRAREREX.ARMSelector
     {
       get
       {
-        return _connectionStringMasked(false);
+        return connectionStringMasked(false);
       }
     }
 
@@ -144,7 +144,7 @@ namespace DRAREREX.ARMSelector
     {
       get
       {
-        return _connectionStringMasked(true);
+        return connectionStringMasked(true);
       }
     }
 
@@ -153,7 +153,7 @@ namespace DRAREREX.ARMSelector
     /// becomes "Password=********". Without a password, the string comes back as the builder
     /// formats it.
     /// </summary>
-    private string _connectionStringMasked(bool fMainCS)
+    private string connectionStringMasked(bool fMainCS)
     {
       var builder = new OleDbConnectionStringBuilder { ConnectionString = fMainCS ? MainConnectionString : ConnectionString };
       object pwd = null;

@@ -202,15 +202,15 @@ namespace DRAREREX.ARMSelector
       if (!String.IsNullOrEmpty(CS)
           && !string.IsNullOrEmpty(_glbSettings.IdbPath))
       {
-        var strConnectionPath = Path.Combine(_glbSettings.IdbPath, VHostConst.IDB_FILENAME);
+        var idbFilePath = Path.Combine(_glbSettings.IdbPath, VHostConst.IDB_FILENAME);
 
-        if (File.Exists(strConnectionPath))
+        if (File.Exists(idbFilePath))
         {
           //Команда в idb
           var strConnectParams = "/set_cs" + " " + quoteArgument(NameDB + "=" + CS);
 
           //Запускаем idb с командой
-          Process.Start(strConnectionPath, strConnectParams)?.Dispose();
+          Process.Start(idbFilePath, strConnectParams)?.Dispose();
 
           fRet = true;
         }

@@ -20,12 +20,12 @@ namespace GetCode
       bool isSuccess = false;
       try
       {
-        RegistryKey localMachineKey =
+        RegistryKey baseKey =
           RegistryKey.OpenBaseKey(hive, regPlatform);
         // Tries the key under the requested hive, then under CurrentUser, and only then creates it
         // under the requested hive.
         using (RegistryKey wowkey =
-          localMachineKey.OpenSubKey(keyPath, true) ??
+          baseKey.OpenSubKey(keyPath, true) ??
           RegistryKey.OpenBaseKey(
         RegistryHive.CurrentUser, regPlatform).OpenSubKey(keyPath, true) ??
           RegistryKey.OpenBaseKey(hive, regPlatform).CreateSubKey(keyPath,
